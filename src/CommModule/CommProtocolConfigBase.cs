@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
+using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Diagnostics;
@@ -183,7 +184,7 @@ namespace Dchecker.CommModule
                         retTxt.AddRange(d);
                     }
                 }
-                txt = (byte?[])(retTxt.ToArray(typeof(byte?)));
+                txt = retTxt.Cast<byte?>().ToArray();   // Mono's ArrayList.ToArray(typeof(byte?)) can't unbox into byte?
             }
 
             int sp = 0;

@@ -1,7 +1,6 @@
 using System;
 using System.IO.Ports;
 using System.Xml.Serialization;
-using Dchecker.Utils;
 //60Hz環境センサー通信仕様対応
 namespace Dchecker.CommModule
 {

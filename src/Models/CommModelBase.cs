@@ -38,7 +38,7 @@ namespace Dchecker.Models
 
         public abstract int SendBytes(byte[] sendData, int len, bool waitResponse);
 
-        public int SendString(string sendData, bool waitResponse)
+        public int SendString(string sendData, bool waitResponse = true)
         {
             byte[] bytArr = System.Text.Encoding.GetEncoding(TEXT_ENCODING).GetBytes(sendData);
             return SendBytes(bytArr, bytArr.GetLength(0), waitResponse);

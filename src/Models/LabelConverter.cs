@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using Dchecker.ViewModels;
-using Dchecker.Models.Logger;
 
 using System.Globalization;
 using System.IO;

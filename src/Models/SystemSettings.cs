@@ -9,6 +9,21 @@ namespace Dchecker.Models
         [NonSerialized]
         public const String FILENAME = "SystemSettings.dat";
 
+        /// <summary>Values of TemperatureUnit.</summary>
+        public static class C_OR_F
+        {
+            public const int C = 0;
+            public const int F = 1;
+        }
+
+        /// <summary>Values of PressureUnit; 0 is kg/cm2, the unit the labels carry.</summary>
+        public static class PRESS_UNIT
+        {
+            public const int MPA = 1;
+            public const int BAR_G = 2;
+            public const int PSI_G = 3;
+        }
+
         public String ComPort;
         public int TemperatureUnit;
         public int PressureUnit;
