@@ -5,7 +5,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
-using System.Windows;
 using ExcelDataReader;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
@@ -21,6 +20,7 @@ namespace Dchecker.Models
     /// Customer: DATA_FOLDER\&lt;id&gt;\CustomerInfo.dat. Recording:
     /// DATA_FOLDER\&lt;id&gt;\&lt;DataKey&gt;\SamplingInfo.dat, samples in hour folders
     /// yyyyMMdd-HH\yyyyMMddHHmmss_SamplingData.dat and one pack per hour beside them.
+    /// An owner passed in is the window a call is made for; the storage shows nothing of its own.
     /// </summary>
     public class FileIO
     {
@@ -457,7 +457,7 @@ namespace Dchecker.Models
         /// The folder format of the earlier program's data (what customer.txt holds and how its
         /// recordings are stored) is not in this source, so such a folder can't be read: null.
         /// </summary>
-        public bool? ImportOldDcheckerData(string path, Window owner, string encoding, bool overwrite)
+        public bool? ImportOldDcheckerData(string path, object owner, string encoding, bool overwrite)
         {
             return null;
         }
@@ -467,7 +467,7 @@ namespace Dchecker.Models
         /// Zips the folder src into dst, its entries under the folder name (or name when given);
         /// the archive's comment marks its kind.
         /// </summary>
-        public static void Compress(string src, string dst, Window owner, string kind, string name = null)
+        public static void Compress(string src, string dst, object owner, string kind, string name = null)
         {
             string top = string.IsNullOrEmpty(name) ? Path.GetFileName(src.TrimEnd('\\', '/')) : name;
             using (ZipOutputStream zip = new ZipOutputStream(File.Create(dst)))
@@ -487,7 +487,7 @@ namespace Dchecker.Models
         /// Extracts zip into dst. True when done; false for an archive of another kind or with no
         /// file; null when it can't be read. topFolder is the first entry's top folder.
         /// </summary>
-        public static bool? ZipDecompress(string zip, string dst, Window owner, string kind, out string topFolder, bool overwrite = true, bool deleteArchive = false)
+        public static bool? ZipDecompress(string zip, string dst, object owner, string kind, out string topFolder, bool overwrite = true, bool deleteArchive = false)
         {
             topFolder = "";
             try
@@ -525,7 +525,7 @@ namespace Dchecker.Models
         /// <summary>
         /// Extracts a .tgz into dst, as ZipDecompress; a tar has no kind mark.
         /// </summary>
-        public static bool? TgzDecompress(string tgz, string dst, Window owner, string kind, bool overwrite = true, bool deleteArchive = false)
+        public static bool? TgzDecompress(string tgz, string dst, object owner, string kind, bool overwrite = true, bool deleteArchive = false)
         {
             int count = 0;
             try

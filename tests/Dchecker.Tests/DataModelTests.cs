@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using Dchecker.Models;
+using Xunit;
+
+namespace Dchecker.Tests
+{
+    public class DataModelTests
+    {
+        private static SamplingData sample(int key, params byte[] bytes)
+        {
+            return new SamplingData("20261213100000", new SortedDictionary<int, byte[]> { { key, bytes } });
+        }
+
+        private static LabelDefine label(int convId, string format, int offset = 0, int bytes = 2)
+        {
+            return new LabelDefine("0x40") { Offset = offset, Bytes = bytes, ConvId = convId, FormatStr = format, LabelStr = "T" };
+        }
+
+        [Fact]
+        public void ConvertFromArrayReadsALabelTextLine()
+        {
+            var items = new List<string>("0x40,2,2,105,%5.1f,A,1,1,0,Outlet temp.,3,0,1,-1,-1,0,1,0,12,".Split(','));
+
+            LabelDefine ld = LabelDefine.ConvertFromArray(7, items);
+
+            Assert.Equal(7, ld.Index);
+            Assert.Equal("0x40", ld.DataId);
+            Assert.Equal(2, ld.Offset);
+            Assert.Equal(105, ld.ConvId);
+            Assert.Equal("Outlet temp.", ld.LabelStr);
+            Assert.Equal(3, ld.IsDispGraph);
+            Assert.Equal(1, ld.YAxis);
+            Assert.Equal(-1, ld.IndoorUnitAdr);
+            Assert.Equal(1, ld.DataType);
+            Assert.Equal(12, ld.DiagType);
+        }
+
+        [Fact]
+        public void ConvertedValuesFollowTheConversionAndTheUnitSetting()
+        {
+            var si = new SamplingInfo("k") { Protocol = "M" };
+            var celsius = new DataConvModel(si, new SystemSettings());
+            var fahrenheit = new DataConvModel(si, new SystemSettings { TemperatureUnit = SystemSettings.C_OR_F.F });
+
+            // A signed two-byte value, low byte first, in tenths.
+            LabelDefine ld = label((int)Conv.s8Byte, "%5.1f");
+            Assert.Equal("-20.0", celsius.GetConvertedValue(ref ld, sample(0x4000, 0x38, 0xFF)));
+
+            // A temperature (DataType 1) follows the unit setting.
+            ld = label((int)Conv.uDivide10, "%5.1f");
+            ld.DataType = 1;
+            Assert.Equal("25.0 (C)", celsius.GetConvertedValue(ref ld, sample(0x4000, 0xFA, 0x00)));
+            Assert.Equal("77.0 (F)", fahrenheit.GetConvertedValue(ref ld, sample(0x4000, 0xFA, 0x00)));
+
+            // Bytes beyond the sampled record, and a cleared validity bit, give an empty value.
+            ld = label((int)Conv.uChar, "%d", 2, 1);
+            Assert.Equal("", celsius.GetConvertedValue(ref ld, sample(0x4000, 0x01, 0x00)));
+            Assert.Equal("5", celsius.GetConvertedValue(ref ld, sample(0x4000, 0x01, 0x00, 0x05)));
+            ld.BitPos = 1;
+            Assert.Equal("", celsius.GetConvertedValue(ref ld, sample(0x4000, 0x01, 0x00, 0x05)));
+        }
+
+        [Fact]
+        public void VerifyAcceptsTheSameSystemOnly()
+        {
+            var stored = new SamplingInfo("k") { IndoorUnitNum = 2, IndoorUnitAdr = new List<byte> { 0, 1 } };
+            var same = stored.Clone();
+            same.MapName = "renamed";
+            var other = stored.Clone();
+            other.IndoorUnitAdr[1] = 3;
+
+            Assert.True(stored.Verify(same));
+            Assert.False(stored.Verify(other));
+        }
+    }
+}
