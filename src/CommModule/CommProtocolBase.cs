@@ -336,9 +336,9 @@ namespace Dchecker.CommModule {
                     // コマンド送信・受信サイクル開始
                     _requestResponsePair.Clear();
                     foreach ( SamplingCommand nextComm in _sampCommands.Values ) {
-                        // Command[2] is the first byte after length and protocol, so every
-                        // sampling command needs at least 3 bytes.
-                        byte nextCommKind = (byte)(nextComm.Command[2] & 0xF0);
+                        // Command[2] is the first byte after length and protocol; protocol S's
+                        // two-byte commands have none.
+                        byte nextCommKind = (byte)(nextComm.Command.Length > 2 ? nextComm.Command[2] & 0xF0 : 0);
                         if ( bcastListen.Contains( nextCommKind ) ) continue;
 
                         SamplingCommand sc = nextComm.Clone();

@@ -229,7 +229,7 @@ namespace Dchecker.Models
                     if (buf == null) {
                         break;
                     }
-                    int nRetVal = (buf[0] * 256 + buf[1]) & 255;
+                    int nRetVal = buf[0] * 256 + buf[1];
                     if (nRetVal == 0) {
                         buf = ReceiveBytes(0, DELIMITER, timeOut, false);
                         try

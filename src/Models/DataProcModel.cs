@@ -391,7 +391,7 @@ namespace Dchecker.Models
             }
             if (si == null)
             {
-                si = _workingSampInfoForSending.Clone();
+                si = _workingSampInfoForSending?.Clone();
             }
             if (si == null)
             {

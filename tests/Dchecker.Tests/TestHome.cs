@@ -23,6 +23,14 @@ namespace Dchecker.Tests
         {
             Folder = Path.Combine(Path.GetTempPath(), "dchecker-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
+            // The label library that ships with the program.
+            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Storage");
+            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                string target = Folder + file.Substring(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\').Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
             Directory.SetCurrentDirectory(Folder);
         }
     }

@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using Dchecker.Models;
+using Xunit;
+
+namespace Dchecker.Tests
+{
+    /// <summary>
+    /// The recording path as the program joins it: DataProcModel talks to its in-process logger
+    /// (CommMain) over UDP, and the logger to the unit stand-in over TCP.
+    /// </summary>
+    [Collection("DataProc")]
+    public class RecordingTests
+    {
+        /// <summary>Starts the unit stand-in in this process on a free port.</summary>
+        internal static int StartUnit()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            MethodInfo main = Assembly.Load("AirconUnit").EntryPoint;
+            new Thread(() => main.Invoke(null, new object[] { new[] { port.ToString() } })) { IsBackground = true }.Start();
+            Thread.Sleep(200);
+            return port;
+        }
+
+        private static bool waitFor(Func<bool> done, int seconds)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(200))
+            {
+                if (done()) return true;
+            }
+            return done();
+        }
+
+        [Fact]
+        public void RecordsFromTheUnitAndExportsCsv()
+        {
+            DataProcModel dp = DataProcModel.GetInstance();
+            Assert.True(string.IsNullOrEmpty(dp.ErrorMessage));
+            Assert.Equal("OK", dp.SetComPort("TCP//127.0.0.1:" + StartUnit()));
+            Assert.Equal("M", dp.AutoDetect("M"));
+            Assert.True(dp.GetSampInfo());
+            Assert.Equal(new byte[] { 0, 1 }, dp.WorkingSampInfo.IndoorUnitAdr);
+
+            SamplingInfo si = dp.WorkingSampInfo.Clone();
+            si.DataKey = "20261213100000000";
+            si.CustomerInfo = new CustomerInfo("CUST-REC");
+            si.LabelDefineName = DataConvModel.DEFAULT_NAME;
+            si.LogInterval = 5;
+            int updates = 0;
+            dp.DataUpdatedEvent += (s, e) => updates++;
+            dp.StartSampling(si);
+            // As the data view does, logging is asked for once sampling runs.
+            Assert.True(waitFor(() => dp.IsDataProcTaskRunning, 10));
+            dp.LoggingStatus = DataProcModel.EnumLoggingStatus.StartReq;
+
+            string folder = FileIO.GetInstance().GetSampInfoFolder(si);
+            Assert.True(waitFor(() => FileIO.GetInstance().SamplingDataList(si, folder).Count >= 2, 60));
+            Assert.True(updates > 0);
+            LabelDefine temp = dp.WorkingLabelDefines.First(ld => ld.LabelStr == "Outdoor air temp.");
+            Assert.Matches(@"^ *-?\d+\.\d \(C\)$", temp.ConvertedValue);
+            Assert.Contains(dp.WorkingLabelDefines, ld => ld.LabelStr == "Indoor 1 fault" && !string.IsNullOrEmpty(ld.ConvertedValue));
+
+            dp.StopLogging();
+            dp.StopSampling(true);
+            Assert.False(dp.IsDataProcTaskRunning);
+
+            string csv = Path.Combine(TestHome.Folder, "rec.csv");
+            dp.WriteCsvFile("CUST-REC", si.DataKey, csv);
+            string[] lines = File.ReadAllLines(csv);
+            Assert.StartsWith("DateTime,2:Setting state,3:Indoor units,4:Outdoor air temp.(C),", lines[0]);
+            Assert.Equal(FileIO.GetInstance().SamplingDataList(si, folder).Count + 1, lines.Length);
+        }
+
+        [Fact]
+        public void APortWithoutAUnitIsRefused()
+        {
+            DataProcModel dp = DataProcModel.GetInstance();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            Assert.Equal("NG", dp.SetComPort("TCP//127.0.0.1:" + port));
+            Assert.Equal("?", dp.AutoDetect("M"));
+        }
+    }
+}
