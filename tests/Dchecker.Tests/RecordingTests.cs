@@ -5,6 +5,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using System.Collections;
+using System.Collections.Generic;
+using Dchecker.CommModule;
 using Dchecker.Models;
 using Xunit;
 
@@ -20,10 +23,7 @@ namespace Dchecker.Tests
         /// <summary>Starts the unit stand-in in this process on a free port.</summary>
         internal static int StartUnit()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = freePort();
             MethodInfo main = Assembly.Load("AirconUnit").EntryPoint;
             new Thread(() => main.Invoke(null, new object[] { new[] { port.ToString() } })) { IsBackground = true }.Start();
             Thread.Sleep(200);
@@ -83,13 +83,60 @@ namespace Dchecker.Tests
         public void APortWithoutAUnitIsRefused()
         {
             DataProcModel dp = DataProcModel.GetInstance();
+            // Resending the stored info when none is stored is refused.
+            typeof(DataProcModel).GetField("_workingSampInfoForSending", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dp, null);
+            Assert.False(dp.SetSampInfo());
+
+            Assert.Equal("NG", dp.SetComPort("TCP//127.0.0.1:" + freePort()));
+            Assert.Equal("?", dp.AutoDetect("M"));
+        }
+
+        private static int freePort()
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            return port;
+        }
 
-            Assert.Equal("NG", dp.SetComPort("TCP//127.0.0.1:" + port));
-            Assert.Equal("?", dp.AutoDetect("M"));
+        [Fact]
+        public void AnObjectOfMoreThan255BlocksCrossesTheLoggerLink()
+        {
+            int a = freePort(), b = freePort();
+            using (var sender = new UdpIpCommModel(a, "127.0.0.1", b))
+            using (var receiver = new UdpIpCommModel(b, "127.0.0.1", a))
+            {
+                var data = new SortedDictionary<int, byte[]>();
+                var random = new Random(1);
+                for (int key = 0; key < 300; key++)
+                {
+                    data[key] = new byte[1024];
+                    random.NextBytes(data[key]);
+                }
+                var send = new Thread(() => sender.SendObject(new SamplingData("20261213100000", data), 5000));
+                send.Start();
+                var received = (SamplingData)receiver.ReceiveObject(typeof(SamplingData).Name, 5000);
+                send.Join();
+
+                Assert.NotNull(received);
+                Assert.Equal(data[299], received.Data[299]);
+            }
+        }
+
+        [Fact]
+        public void ProtocolSTwoByteCommandsArePrepared()
+        {
+            int port = freePort();
+            var listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            var s = new CommProtocolS("TCP//127.0.0.1:" + port);
+            s.SetCommModel(new TcpIpCommModel());
+            var si = new SamplingInfo("") { Protocol = "S" };
+            var log = new ArrayList();
+
+            Assert.True(s.PrepareSampling(ref si, ref log));
+            listener.Stop();
         }
     }
 }
