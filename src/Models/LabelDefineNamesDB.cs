@@ -199,7 +199,7 @@ namespace Dchecker.Models
         /// <param name="fileName">Update data</param>
         /// <param name="fullOrSimple">Update data</param>
         /// <param name="lastUpdate">Update data, formatted when it has no "/"</param>
-        public void Update(string id, string protocol, string fileName, string fullOrSimple, string lastUpdate)
+        public void Update(string id, string protocol, string fileName, string fullOrSimple, string lastUpdate = null)
         {
             List<Dictionary<string, object>> whereList = new List<Dictionary<string, object>>();
             List<Dictionary<string, object>> columnsList = new List<Dictionary<string, object>>();
