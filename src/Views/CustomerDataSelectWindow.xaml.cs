@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Dchecker.ViewModels;
-using Dchecker.Views.Helpers;
-using Dchecker.Common;
 
 namespace Dchecker.Views
 {

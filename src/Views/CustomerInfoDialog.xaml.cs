@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Dchecker.ViewModels;
-using Dchecker.Views.Helpers;
-using Dchecker.Common;
 
 namespace Dchecker.Views
 {

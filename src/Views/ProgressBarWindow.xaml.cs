@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using Dchecker.ViewModels;
-using Dchecker.Views.Helpers;
 
 namespace Dchecker.Views
 {
