@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Dchecker.Models.DiagProcModel;
+using static Dchecker.Models.DiagProcModel;
 using Dchecker.ViewModels;
 using System.Data;
 using Dchecker.Models;

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Dchecker.Models.DiagProcModel;
+using static Dchecker.Models.DiagProcModel;
 using Dchecker.ViewModels;
 using System.Threading.Tasks;
 
