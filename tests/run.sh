@@ -2,7 +2,7 @@
 # Builds every project and runs the tests under Mono; prints "N passed, N failed" last.
 set -u
 cd "$(dirname "$0")/.."
-dotnet build Dchecker.sln -nologo -v q || exit 1
+dotnet build Dchecker.sln -nologo -v q -clp:ErrorsOnly || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 out=$(mktemp)
 MONO_IOMAP=all mono "$runner" tests/Dchecker.Tests/bin/Debug/net48/Dchecker.Tests.dll -noshadow -parallel none "$@" | tee "$out"

@@ -13,9 +13,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 
 using Livet;
-using Livet.EventListeners;
 using Livet.Messaging;
-using Livet.Messaging.IO;
 using Livet.Messaging.Windows;
 
 using Dchecker.Models;
@@ -1220,7 +1218,7 @@ namespace Dchecker.ViewModels
 
             // The model is asked to start sampling only when it is idle, so a window reopened
             // during logging does not restart it.
-            if (DataProcModel.EnumLoggingStatus.NotLogging == dataProc.LoggingStatus) {
+            if (DataProcModel.EnumLoggingStatus.Idling == dataProc.LoggingStatus) {
                 /* ロギング中にシステム設定や現場情報を参照されても差し障りないように clone()する */
                 dataProc.StartSampling(WorkingSampInfo);
                 dataProc.WorkingGraphSetting = WorkingSampInfo.GraphSetting.Clone();
@@ -2628,7 +2626,7 @@ namespace Dchecker.ViewModels
                     }
                     if (RecordPreparing) {
                         /* 完全に停止中 <- false = dataProc.Logging &&  !WorkingSampInfo.LoggingDone */
-                        if (DataProcModel.EnumLoggingStatus.NotLogging == dataProc.LoggingStatus ||
+                        if (DataProcModel.EnumLoggingStatus.Idling == dataProc.LoggingStatus ||
                             DataProcModel.EnumLoggingStatus.Logging == dataProc.LoggingStatus) {
                             // The preparing state started by StartLogging ends after more than 5
                             // seconds of logging with a start time. A closing state ends only once

@@ -5,7 +5,6 @@ using System.Linq;
 using Livet;
 using System.Windows;
 using Dchecker;
-using Dchecker.Com;
 using Dchecker.Models;
 using Dchecker.Views;
 using Dchecker.Views.LabelEditor;

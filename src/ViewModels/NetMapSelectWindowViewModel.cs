@@ -4,9 +4,7 @@ using System.Windows;
 using Dchecker.Models;
 using Dchecker.Views;
 using Livet;
-using Livet.EventListeners;
 using Livet.Messaging;
-using Livet.Messaging.IO;
 using Livet.Messaging.Windows;
 using System.Windows.Controls;
 

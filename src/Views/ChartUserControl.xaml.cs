@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -158,6 +160,71 @@ namespace Dchecker.Views
             if (parentVM != null)
             {
                 parentVM.NeedChartRefresh = true;
+                parentVM.PropertyChanged += DataViewWindowViewModel_PropertyChanged;
+            }
+        }
+
+        /*************************************************************
+         * 親ウィンドウのViewModelの変更通知
+         *************************************************************/
+        /// <summary>
+        /// New samples extend the charts; a pending refresh (new labels) rebuilds their series from
+        /// the view model's chart data. Runs on the UI thread.
+        /// </summary>
+        public void DataViewWindowViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (parentVM == null || (e.PropertyName != "SamplingDataChanged" && e.PropertyName != "LabelDefineChanged"))
+            {
+                return;
+            }
+            Task.Factory.StartNew(() =>
+            {
+                bool rebuild = parentVM.NeedChartRefresh;
+                if (rebuild)
+                {
+                    parentVM.SelectAnalogAndDigitalData(LineSeriesMax, OnOffSeriesMax);
+                }
+                if (parentVM.BuildChartData(LineSeriesMax, OnOffSeriesMax, rebuild))
+                {
+                    CopyChartData("A", parentVM.LineChartData);
+                    CopyChartData("D", parentVM.OnOffChartData);
+                }
+                ShowCharts(rebuild);
+                parentVM.NeedChartRefresh = false;
+            }, CancellationToken.None, TaskCreationOptions.None, uiContext);
+        }
+
+        /*************************************************************
+         * グラフの再接続
+         *************************************************************/
+        /// <summary>
+        /// While another view (the map) is shown the series let go of their data.
+        /// </summary>
+        public void ReInstanceCharts(bool release)
+        {
+            ChartBinding(!release);
+        }
+
+        /*************************************************************
+         * グラフのスクロール
+         *************************************************************/
+        /// <summary>
+        /// LeftScrollButton shows the recorded range before the shown one, RightScrollButton the
+        /// one after it.
+        /// </summary>
+        public void Button_MouseScrollButtonDown(object sender, RoutedEventArgs e)
+        {
+            if (parentVM == null || parentVM.ProcMode == DataViewWindowViewModel.PMode.ONLINE)
+            {
+                return;
+            }
+            DateTime start = FileIO.GetDateTime(parentVM.DataRangeStart);
+            DateTime end = FileIO.GetDateTime(parentVM.DataRangeEnd);
+            TimeSpan span = ((FrameworkElement)sender).Name == "LeftScrollButton" ? start - end : end - start;
+            if (parentVM.LoadSampDataList(FileIO.SafeDateTimeToTimeStampString(start + span), FileIO.SafeDateTimeToTimeStampString(end + span)))
+            {
+                parentVM.NeedChartRefresh = true;
+                DataViewWindowViewModel_PropertyChanged(this, new PropertyChangedEventArgs("LabelDefineChanged"));
             }
         }
 

@@ -141,7 +141,7 @@ namespace Dchecker.Views
 			vm.WorkingMapKey = mapKey;
 			idialog.Owner = Window.GetWindow(this);
 			idialog.ShowDialog();
-			if (vm.ProcResult == SamplingInfoDialogViewModel.ModalResult.OK)
+			if (vm.ProcResult == SamplingInfoDialogViewModel.Result.OK)
 			{
 				this.vm.ShowTable();
 			}

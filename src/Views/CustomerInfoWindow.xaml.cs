@@ -51,7 +51,7 @@ namespace Dchecker.Views
             dataContext1.Editable = true;
             childWindow1.Owner = Window.GetWindow(this);
             childWindow1.ShowDialog();
-            if ((SamplingInfoDialogViewModel.EndStatus)dataContext1.ProcResult == SamplingInfoDialogViewModel.EndStatus.OK)
+            if ((SamplingInfoDialogViewModel.Result)dataContext1.ProcResult == SamplingInfoDialogViewModel.Result.OK)
             {
                 // The data view is reopened each time it closes while DataProcModel still reports
                 // Logging, so closing it does not end an active recording; the loop runs at least
@@ -100,7 +100,7 @@ namespace Dchecker.Views
             var dataContext = window.DataContext as NetMapSelectWindowViewModel;
             // The select window gets network control only when EnableRecOnlyFunction is set;
             // otherwise it opens view-only.
-            dataContext.ProcMode = (vm.EnableRecOnlyFunction ? NetMapSelectWindowViewModel.Mode.WITH_NET_CONTROL : NetMapSelectWindowViewModel.Mode.VIEW_ONLY);
+            dataContext.ProcMode = (vm.EnableRecOnlyFunction ? NetMapSelectWindowViewModel.Mode.REC : NetMapSelectWindowViewModel.Mode.PLAY);
             dataContext.WorkingCustId = customerId;
             window.Owner = Window.GetWindow(this);
             window.WindowState = this.WindowState;
@@ -120,7 +120,7 @@ namespace Dchecker.Views
             dataContext.ProcMode = CustomerInfoDialogViewModel.Mode.ADD;
             childWindow.Owner = Window.GetWindow(this);
             childWindow.ShowDialog();
-            if ((CustomerInfoDialogViewModel.EndStatus)dataContext.ProcResult == CustomerInfoDialogViewModel.EndStatus.OK)
+            if ((CustomerInfoDialogViewModel.Result)dataContext.ProcResult == CustomerInfoDialogViewModel.Result.OK)
             {
                 vm.ShowTable();
             }
@@ -142,7 +142,7 @@ namespace Dchecker.Views
             dataContext.WorkingCustId = customerId;
             childWindow.Owner = Window.GetWindow(this);
             childWindow.ShowDialog();
-            if ((CustomerInfoDialogViewModel.EndStatus)dataContext.ProcResult == CustomerInfoDialogViewModel.EndStatus.OK)
+            if ((CustomerInfoDialogViewModel.Result)dataContext.ProcResult == CustomerInfoDialogViewModel.Result.OK)
             {
                 vm.ShowTable();
             }

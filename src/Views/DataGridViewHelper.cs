@@ -511,7 +511,7 @@ namespace Dchecker.Views
         public DataGridColumnDefine(
             string key,
             string type,
-            int width,
+            int width = 0,
             bool resize = true,
             bool readOnly = true,
             bool sort = false,

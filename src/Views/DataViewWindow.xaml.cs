@@ -36,7 +36,7 @@ namespace Dchecker.Views
         {
             Title += " (" + vm.WorkingCustId + ")";
 
-            if (vm.ProcMode == DataViewWindowViewModel.PMode.LOCAL)
+            if (vm.ProcMode == DataViewWindowViewModel.PMode.OFFLINE)
             {
                 // オフライン分析表示なら
                 StackPanelElapsedTime.Visibility = Visibility.Hidden;    // [保存時間]非表示
@@ -57,7 +57,7 @@ namespace Dchecker.Views
             Chart.SetParentViewModel(vm);
 
             // 画面の初期化状態描画
-            if (vm.ProcMode == DataViewWindowViewModel.PMode.LOCAL)
+            if (vm.ProcMode == DataViewWindowViewModel.PMode.OFFLINE)
             {
                 // オフライン分析表示なら
                 GridCursorA.SetParentViewModel(vm, GridSingleViewUserControl.VMode.SHOW_ALL);
@@ -77,7 +77,7 @@ namespace Dchecker.Views
             GridEditMode.SetParentViewModel(vm, GridSingleViewUserControl.VMode.EDIT_MODE);
 
             string[] hideColumns = new string[] { "Selected", "ShowChart", "YAxis", "DataKind" };
-            if (vm.ProcMode == DataViewWindowViewModel.PMode.LOCAL)
+            if (vm.ProcMode == DataViewWindowViewModel.PMode.OFFLINE)
             {
                 GridCursorA.SetColumnsHide(hideColumns);
             }
@@ -398,7 +398,7 @@ namespace Dchecker.Views
             optionsWin.Owner = Window.GetWindow(this);
             optionsWin.ShowDialog();
             // 保存設定完了
-            if (optionsVm.ProcResult == SetupProcedure.RETURN_OK)
+            if (optionsVm.ProcResult == OptionsWindowViewModel.Result.OK)
             {
                 vm.LogInterval = optionsVm.WorkingSampInfo.LogInterval;
                 // The cast to int is needed because LogPeriod on the view model is an int count of

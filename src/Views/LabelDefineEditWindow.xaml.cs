@@ -10,7 +10,6 @@ using Dchecker.Models;
 using Dchecker.ViewModels;
 using Dchecker.Properties;
 using Livet;
-using Livet.Messaging.IO;
 using Livet.Commands;
 using System.Text;
 using System.Data;

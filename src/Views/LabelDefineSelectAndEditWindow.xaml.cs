@@ -22,7 +22,7 @@ namespace Dchecker.Views
     /// </summary>
     public partial class LabelDefineSelectAndEditWindow : Window
     {
-        private LabelDefineSelectAndEditWindowViewModel vm;
+        private LabelDefineSelectWindowViewModel vm;
         private string lastSelectedName = "";
         private bool cellEditCanceled = false;
 
@@ -31,7 +31,7 @@ namespace Dchecker.Views
             // Visual Studio のデザイナーでコントロールの配置をするときに必要
             InitializeComponent();
 
-            this.vm = this.DataContext as LabelDefineSelectAndEditWindowViewModel;
+            this.vm = this.DataContext as LabelDefineSelectWindowViewModel;
             DataGridViewHelper.SetupColumns(ref this.DataGrid, this.vm.ColumnDefs);
             // The first column stays in view while the grid scrolls horizontally.
             this.DataGrid.FrozenColumnCount = 1;
@@ -147,7 +147,7 @@ namespace Dchecker.Views
                 // The table is reloaded even if the delete threw, so the grid shows what the data
                 // actually holds.
                 if (this.DataGrid != null)
-                    this.vm.ShowTable(snapshootError:true);
+                    this.vm.ShowTable(forceReload:true);
             }
             DataGridViewHelper.SelectCell(this.DataGrid, row, 0, false);
         }
@@ -186,8 +186,8 @@ namespace Dchecker.Views
             win.Owner = Window.GetWindow(this);
             win.WindowState = this.WindowState;
             win.ShowDialog();
-            if (this.vm.ShowTable(snapshootError:true) && this.DataGrid != null)
-                this.vm.ShowTable(snapshootError:true);
+            if (this.vm.ShowTable(forceReload:true) && this.DataGrid != null)
+                this.vm.ShowTable(forceReload:true);
         }
 
         // Replicateボタンクリック：
@@ -271,8 +271,8 @@ namespace Dchecker.Views
                 {
                     // Do  nothing.
                 }
-                if (this.vm.ShowTable(snapshootError:true) && this.DataGrid != null)
-                    this.vm.ShowTable(snapshootError:true);
+                if (this.vm.ShowTable(forceReload:true) && this.DataGrid != null)
+                    this.vm.ShowTable(forceReload:true);
             }
         }
 
@@ -443,8 +443,8 @@ namespace Dchecker.Views
                             {
                                 // Do nothing.
                             }
-                            if (this.vm.ShowTable(snapshootError:true) && this.DataGrid != null)
-                                this.vm.ShowTable(snapshootError:true);
+                            if (this.vm.ShowTable(forceReload:true) && this.DataGrid != null)
+                                this.vm.ShowTable(forceReload:true);
                             DataGridViewHelper.SelectCell(this.DataGrid, row, 0, false);
                             // The table was rebuilt by ShowTable, so the edit is cancelled rather
                             // than committed into a row that no longer exists.
@@ -475,7 +475,7 @@ namespace Dchecker.Views
         private void ComboBoxSelect_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (this.DataGrid != null)
-                this.vm.ShowTable(snapshootError:true);
+                this.vm.ShowTable(forceReload:true);
         }
 
         private void DataGrid_SelectRow(string protocol, string locale, string fullOrSimp, string name)
@@ -730,7 +730,7 @@ namespace Dchecker.Views
             // it, this handler reloads the table once, then clears the cursor. Without clearing
             // it, this would loop.
             if (System.Windows.Input.Mouse.OverrideCursor != null)
-                vm.ShowTable(snapshootError:true);
+                vm.ShowTable(forceReload:true);
             Mouse.OverrideCursor = null;
         }
 

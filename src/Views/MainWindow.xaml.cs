@@ -11,11 +11,8 @@ using System.Windows.Media.Imaging;
 using System.Windows.Controls;
 using Dchecker.ViewModels;
 using Dchecker.Models;
-using Dchecker.Models.LocalData;
 using System.Windows.Threading;
 using Dchecker.Properties;
-using Dchecker.ViewModels.ChartFunction;
-using Dchecker.ViewModels.LabelDefine.PluginFunction;
 
 
 

@@ -80,7 +80,7 @@ namespace Dchecker.Views
                 smpVM.WorkingMapKey = LW_MAUTOKEY;
                 lo_samp.Owner = Window.GetWindow(this);
                 lo_samp.ShowDialog();
-                if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.enumResult.OK)
+                if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.Result.OK)
                 {
                     // Closing the data view does not end a recording. While DataProcModel still
                     // reports Logging, a fresh window is opened for the same map, so the user
@@ -164,7 +164,7 @@ namespace Dchecker.Views
             smpVM.WorkingCustId = vm.WorkingCustId;
             lo_samp.Owner = Window.GetWindow(this);
             lo_samp.ShowDialog();
-            if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.enumResult.OK)
+            if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.Result.OK)
             {
                 do
                 {
@@ -215,7 +215,7 @@ namespace Dchecker.Views
             smpVM.WorkingMapKey = LW_MAUTOKEY;
             lo_samp.Owner = Window.GetWindow(this);
             lo_samp.ShowDialog();
-            if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.enumResult.OK)
+            if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.Result.OK)
             {
                 // The table is reloaded only on OK. A cancelled edit leaves the list untouched.
                 vm.ShowTable();

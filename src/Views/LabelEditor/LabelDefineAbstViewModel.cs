@@ -1,6 +1,4 @@
-using Dchecker.Models.StaticData;
 using Dchecker.Properties;
-using Livet.Messaging.IO;
 
 namespace Dchecker.Views.LabelEditor
 {
