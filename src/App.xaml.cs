@@ -18,6 +18,12 @@ namespace Dchecker
 
             Livet.DispatcherHelper.UIDispatcher = this.Dispatcher;
 
+            // The label-library tool is a program of its own, started with this argument.
+            if (e.Args.Length > 0 && e.Args[0] == "LabelLibrary")
+            {
+                new Views.LabelDefineSelectWindow().Show();
+                return;
+            }
 
 
             _mutex = new System.Threading.Mutex(false, "Dchecker-{05b8d48f-37c9-44e8-b8d7-8e712b96a69e}");

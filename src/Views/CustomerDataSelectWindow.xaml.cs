@@ -26,6 +26,7 @@ namespace Dchecker.Views
 			// depends on it being that type.
 			this.InitializeComponent();
 			vm = this.DataContext as CustomerDataSelectWindowViewModel;
+			ContentRendered += (sender, e) => vm.Initialize();
 			// The handlers read column 1 as the data key and column 2 as the customer id by
 			// position, so ColumnDefs must keep that order.
 			DataGridViewHelper.SetupColumns(ref this.DataGrid, vm.ColumnDefs);

@@ -24,6 +24,7 @@ namespace Dchecker.Views
 			this.InitializeComponent();
 			// The view model comes from the DataContext set in XAML.
 			vm = this.DataContext as CustomerInfoDialogViewModel;
+			ContentRendered += (sender, e) => vm.Initialize();
 		}
 		#endregion
 

@@ -28,6 +28,7 @@ namespace Dchecker.Views
             // The view model exists only after InitializeComponent has built the DataContext
             // declared in XAML.
             vm = this.DataContext as CustomerInfoWindowViewModel;
+            ContentRendered += (sender, e) => vm.Initialize();
             // The grid's columns are declared empty in XAML and take their settings from
             // ColumnDefs here.
             DataGridViewHelper.SetupColumns(ref DataGrid, vm.ColumnDefs);

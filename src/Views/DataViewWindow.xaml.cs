@@ -26,6 +26,7 @@ namespace Dchecker.Views
         {
             InitializeComponent();
             vm = DataContext as DataViewWindowViewModel;
+            ContentRendered += (sender, e) => vm.Initialize();
             Debug.Assert(vm != null);
         }
 

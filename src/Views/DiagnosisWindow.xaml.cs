@@ -40,6 +40,7 @@ namespace Dchecker.Views
 			// The view model comes from the DataContext declared in XAML; it is already set once
 			// InitializeComponent has returned.
 			vm = this.DataContext as DiagnosisWindowViewModel;
+			ContentRendered += (sender, e) => vm.Initialize();
 			if (vm.IsOnlineMode)
 				Title = Properties.Resources.WinTitleDiagRealtime;
 			else

@@ -38,6 +38,7 @@ namespace Dchecker.Views
             // The view model comes from the XAML DataContext, so it already exists here and the
             // columns can be built from its ColumnDefs.
             vm = this.DataContext as LabelDefineConfigWindowViewModel;
+            ContentRendered += (sender, e) => vm.Initialize();
             DataGridViewHelper.SetupColumns(ref DataGrid, vm.ColumnDefs);
             DataGrid.FrozenColumnCount = 1;
             DataGrid.ColumnHeaderHeight = 40;

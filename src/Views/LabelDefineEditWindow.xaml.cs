@@ -57,6 +57,7 @@ namespace Dchecker.Views
         {
             InitializeComponent();
             vm = this.DataContext as LabelDefineEditWindowViewModel;
+            ContentRendered += (sender, e) => vm.Initialize();
             DataGridViewHelper.SetupColumns(ref DataGrid, vm.ColumnDefs);
             DataGrid.FrozenColumnCount = 1;
             DataGridColumn col = DataGrid.Columns[9];

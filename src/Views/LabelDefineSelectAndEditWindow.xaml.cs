@@ -32,6 +32,7 @@ namespace Dchecker.Views
             InitializeComponent();
 
             this.vm = this.DataContext as LabelDefineSelectWindowViewModel;
+            ContentRendered += (sender, e) => vm.Initialize();
             DataGridViewHelper.SetupColumns(ref this.DataGrid, this.vm.ColumnDefs);
             // The first column stays in view while the grid scrolls horizontally.
             this.DataGrid.FrozenColumnCount = 1;

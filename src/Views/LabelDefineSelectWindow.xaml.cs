@@ -21,6 +21,7 @@ namespace Dchecker.Views
 			InitializeComponent();
 
 			vm = this.DataContext as Dchecker.ViewModels.LabelDefineSelectWindowViewModel;
+			ContentRendered += (sender, e) => vm.Initialize();
 			// Column definitions come from the view model, so the grid's column order (2 protocol,
 			// 3 region, 4 full/simple, 5 name, 9 ident) is fixed there, and every index used in
 			// this class depends on it.

@@ -31,6 +31,7 @@ namespace Dchecker.Views
         {
             this.InitializeComponent();
             this.vm = this.DataContext as MainWindowViewModel;
+            ContentRendered += (sender, e) => vm.Initialize();
 
             this.MouseLeftButtonDown += (sender, e) =>
                                  {

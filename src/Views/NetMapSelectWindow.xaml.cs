@@ -20,6 +20,7 @@ namespace Dchecker.Views
             // The view model is created by the XAML DataContext inside InitializeComponent, so it
             // is only available after that call.
             vm = this.DataContext as ViewModels.NetMapSelectWindowViewModel;
+            ContentRendered += (sender, e) => vm.Initialize();
             //DataGridの初期化
             DataGridViewHelper.SetupColumns(ref DataGrid, vm.ColumnDefs);
             DataGrid.FrozenColumnCount = 1;

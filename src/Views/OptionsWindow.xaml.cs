@@ -82,6 +82,7 @@ namespace Dchecker.Views
 
             // ViewModelへのアクセス容易のための参照
             this.vm = this.DataContext as OptionsWindowViewModel;
+            ContentRendered += (sender, e) => vm.Initialize();
 
             // サンプリング周期、DD、HH、MMコンボボックス項目構成（99日、23時間、59分まで） 
             for (int i = 0; i < 100; i++)

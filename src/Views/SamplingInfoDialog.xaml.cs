@@ -36,6 +36,8 @@ namespace Dchecker.Views
             // must follow it. "as" gives null for any other type, and every handler uses vm
             // without a null check.
             this.vm = this.DataContext as SamplingInfoDialogViewModel;
+            ContentRendered += (sender, e) => vm.Initialize();
+            vm.Messenger.Raised += (sender, message) => { if (message.MessageKey == "Close") Close(); };
         }
 
         #endregion

@@ -1,0 +1,44 @@
+using Dchecker.Models;
+using Dchecker.ViewModels;
+using Xunit;
+
+namespace Dchecker.Tests
+{
+    /// <summary>The view models' rules, as the windows use them (they hold DataProcModel).</summary>
+    [Collection("DataProc")]
+    public class ViewModelTests
+    {
+        [Fact]
+        public void CustomerIdIsCheckedAndANewCustomerIsSaved()
+        {
+            var vm = new CustomerInfoDialogViewModel { ProcMode = CustomerInfoDialogViewModel.Mode.ADD };
+            vm.Initialize();
+            foreach (string id in new[] { "", "_A", "(REC_ONLY)", "A/B" })
+            {
+                vm.Id = id;
+                Assert.False(vm.IsValidId, id);
+            }
+
+            vm.Id = "VM-CUST";
+            vm.Name = "New customer";
+            Assert.True(vm.IsValidId);
+            vm.Save();
+
+            Assert.Equal(CustomerInfoDialogViewModel.Result.OK, vm.ProcResult);
+            Assert.Equal("New customer", FileIO.GetInstance().ReadCustomerInfo("VM-CUST").Name);
+            // Now it is taken.
+            Assert.False(vm.IsValidId);
+        }
+
+        [Fact]
+        public void OptionsAreNotSavedWithAnAxisMaximumNotAboveItsMinimum()
+        {
+            var vm = new OptionsWindowViewModel { ProcMode = OptionsWindowViewModel.Mode.NORMAL, ComPort = "COM1", SamplingRate = 10, Y1Max = 100, Y2Max = 100, Y3Max = 100 };
+            Assert.NotNull(vm.SaveSettings(false));
+
+            vm.Y2Min = 100;
+            Assert.Null(vm.SaveSettings());
+            Assert.NotEqual(100, FileIO.GetInstance().SysSettings.DefaultGraphSetting.YAxisMinVal[1]);
+        }
+    }
+}
