@@ -61,6 +61,17 @@ namespace Dchecker.Tests
         }
 
         [Fact]
+        public void TableConversionsTakeTheirTextFromTheResources()
+        {
+            var dcm = new DataConvModel(new SamplingInfo("k") { Protocol = "M" }, new SystemSettings());
+
+            LabelDefine ld = label((int)Conv.TableString201, "%s", 0, 1);
+            Assert.Equal("MAN B", dcm.GetConvertedValue(ref ld, sample(0x4000, 0x01)));
+            ld = label((int)Conv.TableStringAll, "%s", 0, 1);
+            Assert.Equal(Properties.Resources.LblUnselected, dcm.GetConvertedValue(ref ld, sample(0x4000, 0x00)));
+        }
+
+        [Fact]
         public void VerifyAcceptsTheSameSystemOnly()
         {
             var stored = new SamplingInfo("k") { IndoorUnitNum = 2, IndoorUnitAdr = new List<byte> { 0, 1 } };
