@@ -3,7 +3,8 @@
 set -u
 cd "$(dirname "$0")/.."
 dotnet build Dchecker.sln -nologo -v q -clp:ErrorsOnly || exit 1
-runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+packages=$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')
+runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 out=$(mktemp)
 MONO_IOMAP=all mono "$runner" tests/Dchecker.Tests/bin/Debug/net48/Dchecker.Tests.dll -noshadow -parallel none "$@" | tee "$out"
 rc=${PIPESTATUS[0]}
