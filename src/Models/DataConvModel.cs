@@ -918,9 +918,9 @@ namespace Dchecker.Models
         }
 
         /// <summary>
-        /// Writes the comma-separated text form. A #FOR/#END line with all zeros is padded with
-        /// empty fields. A #FOR/#END line with nonzero values writes only its DataId. Commas inside
-        /// a label are not escaped.
+        /// Writes the comma-separated text form. A #FOR/#END line writes only its Offset, Bytes and
+        /// ConvId (empty when all are zero), padded with empty fields. Commas inside a label are
+        /// not escaped.
         /// </summary>
         public bool SaveLabelDefine(string fileName, LabelDefine[] defines, bool force = false, string folder = null)
         {
@@ -952,6 +952,10 @@ namespace Dchecker.Models
                         if (l.Offset == 0 && l.Bytes == 0 && l.ConvId == 0)
                         {
                             sb.Append(",,,,,,,,,,,,,,,,");
+                        }
+                        else
+                        {
+                            sb.Append(l.Offset + "," + l.Bytes + "," + l.ConvId + ",,,,,,,,,,,,,,");
                         }
                     }
                     else

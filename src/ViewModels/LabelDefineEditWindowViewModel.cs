@@ -1343,7 +1343,12 @@ namespace Dchecker.ViewModels
                 string ldName = Path.GetFileNameWithoutExtension(WorkingFilePath);
                 string saveFolder = Path.GetDirectoryName(WorkingFilePath);
                 DataConvModel dcm = new DataConvModel(new SamplingInfo(""));
-                dcm.SaveLabelDefine(ldName, ldArr, true, saveFolder);
+                // A .ldd (the data view's own definition) is written back as a .ldd, which the
+                // data view reads.
+                if (WorkingFilePath.EndsWith(".ldd"))
+                    dcm.SerializeLabelDefine(ldName, ldArr, true, saveFolder);
+                else
+                    dcm.SaveLabelDefine(ldName, ldArr, true, saveFolder);
             }
 
             // Marks the current cell values as original, so row states start fresh after the save.

@@ -751,9 +751,8 @@ namespace Dchecker.ViewModels
 
             if (this.ProcMode == Mode.NORMAL)
             {
-                // In normal mode, saving to file edits the shared settings object in place, before
-                // validation has finished.
-                saveSettings = FileIO.GetInstance().SysSettings;
+                // A fresh object, so a refused save leaves the shared settings as they were.
+                saveSettings = new SystemSettings();
 
                 if (saveToFile == true)
                 {
@@ -764,9 +763,6 @@ namespace Dchecker.ViewModels
                         return null;
                     }
                 }
-            
-                if (saveToFile == false)
-                    saveSettings = new SystemSettings();
 
                 if (!ComPort.StartsWith("COM"))    // NOTE:"TCP"
                 {

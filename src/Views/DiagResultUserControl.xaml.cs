@@ -171,10 +171,10 @@ namespace Dchecker.Views
             var isOk = (string)rowView.Row[3];
 
             // 表示用の文字列に変換
-            if ("True".Equals(isOk))
+            // Judge is overwritten with the display label, so a row loaded again (for example
+            // after scrolling) holds the OK label instead of "True".
+            if ("True".Equals(isOk) || Properties.Resources.GridValueOK.Equals(isOk))
             {
-                // This overwrites Judge with the display label, so a later LoadingRow for the same
-                // row (for example after scrolling) no longer sees "True" and takes the NG branch.
                 rowView.Row[ClmJudge] = Properties.Resources.GridValueOK;
                 // オフライン処理の場合専用。結果に合わせたヘッダを表示
                 if (ParentViewModel.IsOfflineMode)

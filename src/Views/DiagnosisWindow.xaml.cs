@@ -41,10 +41,6 @@ namespace Dchecker.Views
 			// InitializeComponent has returned.
 			vm = this.DataContext as DiagnosisWindowViewModel;
 			ContentRendered += (sender, e) => vm.Initialize();
-			if (vm.IsOnlineMode)
-				Title = Properties.Resources.WinTitleDiagRealtime;
-			else
-				Title = Properties.Resources.WinTitleDiagHistory;
 		}
 
 		/// <summary>
@@ -55,6 +51,11 @@ namespace Dchecker.Views
 			// This flag is set back to true in Window_Closing, so it stays false for as long as
 			// this window is open.
 			vm.ParentViewModel.IsNotDiagDisp = false;
+			// The mode is known only here, once the opener has set ParentViewModel.
+			if (vm.IsOnlineMode)
+				Title = Properties.Resources.WinTitleDiagRealtime;
+			else
+				Title = Properties.Resources.WinTitleDiagHistory;
 			Title += " (" + vm.ParentViewModel.WorkingCustId + ")";
 			
 			// 診断結果の表示コントロールを初期化する

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Dchecker.Models;
 using Xunit;
 
@@ -33,6 +34,17 @@ namespace Dchecker.Tests
             Assert.Equal(-1, ld.IndoorUnitAdr);
             Assert.Equal(1, ld.DataType);
             Assert.Equal(12, ld.DiagType);
+        }
+
+        [Fact]
+        public void ALoopKeepsItsRangeInTheLabelText()
+        {
+            var dcm = new DataConvModel(new SamplingInfo(""));
+            var defs = new[] { new LabelDefine("#FOR") { Offset = 1, Bytes = 3, ConvId = 1 }, label(0, "%d"), new LabelDefine("#END") };
+            Assert.True(dcm.SaveLabelDefine("LOOP", defs, true, TestHome.Folder));
+
+            LabelDefine loop = dcm.ParseLabelDefineLine(File.ReadAllLines(TestHome.Folder + "\\LOOP.txt")[0]);
+            Assert.Equal(new[] { 1, 3, 1 }, new[] { loop.Offset, loop.Bytes, loop.ConvId });
         }
 
         [Fact]

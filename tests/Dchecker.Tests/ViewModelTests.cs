@@ -31,7 +31,7 @@ namespace Dchecker.Tests
         }
 
         [Fact]
-        public void OptionsAreNotSavedWithAnAxisMaximumNotAboveItsMinimum()
+        public void OptionsAreNotSavedWithAnAxisMaximumNotAboveItsMinimumOrARateAboveTheDuration()
         {
             var vm = new OptionsWindowViewModel { ProcMode = OptionsWindowViewModel.Mode.NORMAL, ComPort = "COM1", SamplingRate = 10, Y1Max = 100, Y2Max = 100, Y3Max = 100 };
             Assert.NotNull(vm.SaveSettings(false));
@@ -39,6 +39,14 @@ namespace Dchecker.Tests
             vm.Y2Min = 100;
             Assert.Null(vm.SaveSettings());
             Assert.NotEqual(100, FileIO.GetInstance().SysSettings.DefaultGraphSetting.YAxisMinVal[1]);
+
+            // Refused after every value is taken: the settings in memory stay as they were.
+            vm.Y2Min = 0;
+            vm.SamplingRate = 300;
+            vm.SamplingTimeMins = 1;
+            Assert.Null(vm.SaveSettings());
+            Assert.NotEqual(300, FileIO.GetInstance().SysSettings.SamplingRate);
+            Assert.NotEqual(100, FileIO.GetInstance().SysSettings.DefaultGraphSetting.YAxisMaxVal[1]);
         }
     }
 }
