@@ -27,10 +27,12 @@ namespace Dchecker.Tests
         [Fact]
         public void LiveLabelsGiveOneResultPerDiagnosedLogicAndMissingValueFails()
         {
-            // The live caller passes every label; DiagType 0 takes no part.
-            var results = Diagnose(Label(1, 0, "7"), Label(2, 3, "25.5"), Label(3, 12, "---"));
+            // The live caller passes every label; DiagType 0 takes no part. A value that did not
+            // convert (null) fails like a missing one.
+            var results = Diagnose(Label(1, 0, "7"), Label(2, 3, "25.5"), Label(3, 12, "---"), Label(4, 5, null));
 
-            Assert.Equal(2, results.Count);
+            Assert.Equal(3, results.Count);
+            Assert.False(results[2].Judge);
             DiagProcModel.DiagResult r3 = results[0], r12 = results[1];
             Assert.Equal(new[] { 3, 12 }, new[] { r3.LogicId, r12.LogicId });
             Assert.Equal(new[] { 2, 3 }, new[] { r3.DataIndex, r12.DataIndex });
@@ -42,13 +44,6 @@ namespace Dchecker.Tests
             Assert.Empty(r12.DiagName);
             Assert.Equal(Resources.DiagCond12, r12.JudgeCond);
             Assert.Equal(Resources.DiagRemarks12, r12.JudgeCond2);
-        }
-
-        [Fact]
-        public void UnconvertedValueFails()
-        {
-            // DataProcModel leaves ConvertedValue null when a live value does not convert.
-            Assert.False(Diagnose(Label(4, 5, null))[0].Judge);
         }
     }
 }
