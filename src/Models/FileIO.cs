@@ -54,6 +54,11 @@ namespace Dchecker.Models
             CONV_FOLDER = HOME_FOLDER + "\\Storage\\DataModule\\Conv";
             COMM_FOLDER = HOME_FOLDER + "\\Storage\\CommModule";
             SysSettings = readObject(HOME_FOLDER + "\\" + SystemSettings.FILENAME) as SystemSettings ?? new SystemSettings();
+            // Recordings made without a customer (REC_ONLY) are kept under this customer.
+            if (ReadCustomerInfo("(REC_ONLY)") == null)
+            {
+                WriteCustomerInfo(new CustomerInfo("(REC_ONLY)"));
+            }
         }
 
         public void SaveSystemSettings(SystemSettings ss)
@@ -224,6 +229,11 @@ namespace Dchecker.Models
 
         public bool WriteSampInfo(SamplingInfo si, string basePath = "")
         {
+            // A new recording gets its key when it is first written.
+            if (string.IsNullOrEmpty(si.DataKey))
+            {
+                si.DataKey = SafeDateTimeToTimeStampString(DateTime.Now, true);
+            }
             if (string.IsNullOrEmpty(basePath))
             {
                 basePath = GetSampInfoFolder(si);

@@ -259,7 +259,7 @@ namespace Dchecker.ViewModels
                 WorkingSampInfo.GraphSetting.BeginTime = FileIO.GetDateTime(DataRangeStart);
                 dataProc.SetSampInfo(WorkingSampInfo.Clone());
                 dataProc.GetSampInfo();
-                dataProc.SetupLabelDefines();
+                dataProc.SetupLabelDefines(true);
                 if (string.IsNullOrEmpty(CursorTimeAString)) {
                     CursorTimeAString = DataRangeStart;
                 }

@@ -671,6 +671,15 @@ namespace Dchecker.ViewModels
                     }
                 }
 
+                // Written before the label copy below, as a new map gets its key here. On success
+                // WorkingSampInfo is the returned object itself, not a copy, so later changes to
+                // the return value also change it.
+                if (FileIO.GetInstance().WriteSampInfo(sampInfo, ""))
+                {
+                    WorkingSampInfo = sampInfo;
+                    ProcResult = Result.OK;
+                }
+
                 // 冷媒リモート設定処理
                 SystemSettings sysSettings = FileIO.GetInstance().SysSettings.Clone();
                 DataConvModel dataConv = new DataConvModel(WorkingSampInfo.Clone(), sysSettings);
@@ -720,14 +729,6 @@ namespace Dchecker.ViewModels
                     }
                     if (modified)
                         dataConv.SerializeLabelDefine(sampInfo.LabelDefineName + ".ldd", defs, true, FileIO.GetInstance().GetSampInfoFolder(sampInfo));
-                }
-
-                // On success WorkingSampInfo is the returned object itself, not a copy, so later
-                // changes to the return value also change it.
-                if (FileIO.GetInstance().WriteSampInfo(sampInfo, ""))
-                {
-                    WorkingSampInfo = sampInfo;
-                    ProcResult = Result.OK;
                 }
             }
 

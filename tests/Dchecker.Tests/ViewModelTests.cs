@@ -1,3 +1,4 @@
+using System.IO;
 using Dchecker.Models;
 using Dchecker.ViewModels;
 using Xunit;
@@ -28,6 +29,33 @@ namespace Dchecker.Tests
             Assert.Equal("New customer", FileIO.GetInstance().ReadCustomerInfo("VM-CUST").Name);
             // Now it is taken.
             Assert.False(vm.IsValidId);
+        }
+
+        [Theory]
+        [InlineData(SamplingInfoDialogViewModel.Mode.NEW, "VM-MAP")]
+        [InlineData(SamplingInfoDialogViewModel.Mode.REC_ONLY, "(REC_ONLY)")]
+        public void ANewMapIsDetectedAndSavedUnderANewKey(SamplingInfoDialogViewModel.Mode mode, string custId)
+        {
+            SystemSettings ss = FileIO.GetInstance().SysSettings.Clone();
+            ss.ComPort = "TCP//127.0.0.1:" + RecordingTests.StartUnit();
+            FileIO.GetInstance().SaveSystemSettings(ss);
+            if (mode == SamplingInfoDialogViewModel.Mode.NEW)
+                FileIO.GetInstance().WriteCustomerInfo(new CustomerInfo(custId));
+
+            // As SamplingInfoDialog does: Initialize when shown, M, the label list, a label, OK.
+            var vm = new SamplingInfoDialogViewModel { ProcMode = mode, WorkingCustId = custId };
+            vm.Initialize();
+            Assert.True(vm.Detect("M"));
+            Assert.True(vm.SetupLabelDefCombo() > 0);
+            vm.LabelDefFile = vm.LabelDefines[0].Key;
+            vm.RefrigerantType = "802";
+            vm.Save(true, false);
+
+            Assert.Equal(SamplingInfoDialogViewModel.Result.OK, vm.ProcResult);
+            Assert.NotEmpty(vm.WorkingSampInfo.DataKey);
+            Assert.Contains(vm.WorkingSampInfo.DataKey, FileIO.GetInstance().GetSampDataList(FileIO.GetInstance().ReadCustomerInfo(custId)));
+            // The chosen refrigerant goes into the map's own copy of its labels.
+            Assert.True(File.Exists(FileIO.GetInstance().GetSampInfoFolder(vm.WorkingSampInfo) + "\\" + vm.WorkingSampInfo.LabelDefineName + ".ldd"));
         }
 
         [Fact]
