@@ -57,9 +57,9 @@ namespace Dchecker.CommModule
             // The count is rebuilt from the address scan below instead of taken from the header
             // reply.
             _sampInfo.IndoorUnitNum = 0;
-            // The sweep over the 15 addresses repeats until a query returns null, so only a
-            // receive failure or a sampling timeout ends the scan.
-            while (!rollError)
+            // One sweep over the 15 addresses; a query that returns null (a receive failure or a
+            // sampling timeout) ends it early.
+            if (!rollError)
             {
                 for (int i = 0; i < 15; i++)
                 {
@@ -112,7 +112,7 @@ namespace Dchecker.CommModule
             bool roll2 = false;
             rollError = false;
             _sampInfo.BoostUnitNum = 0;
-            while (!rollError)
+            if (!rollError)
             {
                 for (int i = 0; i < 15; i++)
                 {

@@ -138,5 +138,36 @@ namespace Dchecker.Tests
             Assert.True(s.PrepareSampling(ref si, ref log));
             listener.Stop();
         }
+
+        [Fact]
+        public void ProtocolAScansEachUnitAddressOnce()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            // Every query "03 @ adr bcc" is answered with one unit at that address.
+            new Thread(() => {
+                using (NetworkStream link = listener.AcceptTcpClient().GetStream())
+                {
+                    var q = new byte[4];
+                    while (link.Read(q, 0, 4) == 4)
+                    {
+                        var r = new byte[] { 0x40, q[2], 0x04, q[2], 0x00, 0 };
+                        r[5] = (byte)~(r[0] + r[1] + r[2] + r[3] + r[4]);
+                        link.Write(r, 0, r.Length);
+                    }
+                }
+            }) { IsBackground = true }.Start();
+            var a = new CommProtocolA("TCP//127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            var si = new SamplingInfo("");
+            var log = new ArrayList();
+            using (var link = new TcpIpCommModel())
+            {
+                a.SetCommModel(link);
+                Assert.True(System.Threading.Tasks.Task.Run(() => a.PrepareSampling(ref si, ref log)).Wait(20000));
+            }
+            listener.Stop();
+            Assert.Equal(Enumerable.Range(0x40, 15).Select(i => (byte)i), si.IndoorUnitAdr);
+            Assert.Equal(Enumerable.Range(0x60, 15).Select(i => (byte)i), si.BoostUnitAdr);
+        }
     }
 }
