@@ -55,7 +55,8 @@ namespace Dchecker.Models
                     bool signal = false;
                     while (_waitingResponse || _objectSendRecv)
                     {
-                        signal = DataReceived.WaitOne(15 * 1000);
+                        // Waiting gives up the lock, so that ReleaseWaiting can take it and wake this.
+                        signal = Monitor.Wait(_waitingRespLock, 15 * 1000);
                         if (!signal) {
                             break;
                         }
@@ -76,6 +77,7 @@ namespace Dchecker.Models
             lock (_waitingRespLock)
             {
                 _waitingResponse = false;
+                Monitor.PulseAll(_waitingRespLock);
             }
         }
 
@@ -187,6 +189,7 @@ namespace Dchecker.Models
 
                             byte[] ret = ReceiveBytes(4, null, 1000, false);
                             if (ret == null) {
+                                _objectSendRecv = false;
                                 return false;
                             }
                             int retBlkno = ret[0] * 256 + ret[1];

@@ -169,5 +169,23 @@ namespace Dchecker.Tests
             Assert.Equal(Enumerable.Range(0x40, 15).Select(i => (byte)i), si.IndoorUnitAdr);
             Assert.Equal(Enumerable.Range(0x60, 15).Select(i => (byte)i), si.BoostUnitAdr);
         }
+
+        [Fact]
+        public void ReleasingTheLinkLetsAWaitingSenderGoOn()
+        {
+            int a = freePort(), b = freePort();
+            using (var sender = new UdpIpCommModel(a, "127.0.0.1", b))
+            using (var receiver = new UdpIpCommModel(b, "127.0.0.1", a))
+            {
+                sender.SendString("GetInfo\r");     // now waits for its reply
+                int sent = 0;
+                var next = new Thread(() => sent = sender.SendString("GetInfo\r"));
+                next.Start();
+                Thread.Sleep(200);
+                sender.ReleaseWaiting();
+                Assert.True(next.Join(5000));
+                Assert.True(sent > 0);
+            }
+        }
     }
 }
