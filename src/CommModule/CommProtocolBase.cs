@@ -668,8 +668,9 @@ namespace Dchecker.CommModule {
                     cntForInt++;
                     var cmd = _sampCommands[key];
 
-                    // A protocolで、途中まで取れたならFailSafe処理には行かずに通信を終了する
-                    if (_sampInfo.Protocol.Equals("@") && isIndoorAdrCommand(cmd) && _lastKey > 0 && key >= _lastKey) continue;
+                    // In protocol A, after a cycle ran out of time at _lastKey, this one goes on from
+                    // there; the indoor units before it were answered then and are filled in below.
+                    if (_sampInfo.Protocol.Equals("@") && isIndoorAdrCommand(cmd) && _lastKey > 0 && key < _lastKey) continue;
 
 
                     // Once out of time, no more commands are sent; the loop only records where it

@@ -65,6 +65,7 @@ namespace Dchecker.Models {
 		}
 
 		private void Window_Closed(object sender, EventArgs e) {
+			_timer1.Stop();
 			_comm.CommLogEnabled = false;
 		}
 

@@ -420,7 +420,7 @@ namespace Dchecker.Models
                 StartInfo =
                 {
                     FileName = Environment.GetEnvironmentVariable("ComSpec"),
-                    Arguments = "/c chcp.com 437 && " + "netsh.exe interface ipv4 show config " + ifName,
+                    Arguments = "/c chcp.com 437 && " + "netsh.exe interface ipv4 show config \"" + ifName + "\"",
                     UseShellExecute        = false,
                     RedirectStandardOutput = true,
                     CreateNoWindow         = true,
