@@ -151,9 +151,10 @@ namespace Dchecker.CommModule
                         if (_commBase != null)
                         {
                             // The old port is disposed before the new one is tried. portCheck
-                            // assigns _commBase only when the port opens, so after a failure the
-                            // disposed instance stays in place.
+                            // assigns _commBase only when the port opens, so after a failure there
+                            // is no port until the next ComPort.
                             _commBase.Dispose();
+                            _commBase = null;
                         }
                         resultMsg = portCheck(portName, ref _commBase);
                     }

@@ -20,7 +20,7 @@ namespace Dchecker.CommModule
 		/// parts [1] and [2] after splitting on '.', so the field must stay first in the class and
 		/// keep this format.
 		/// </summary>
-		protected String ClassVersion = "ClassVersion.1.0";     // 先頭にclassVersionを付けること
+		public String ClassVersion = "ClassVersion.1.0";     // 先頭にclassVersionを付けること
 
         ///////////////////////
         //  ポート属性
@@ -247,22 +247,20 @@ namespace Dchecker.CommModule
                                         typeof(CommProtocolConfigS), typeof(CommProtocolConfigI) };
                 XmlSerializer serializer = new XmlSerializer(typeof(CommProtocolConfigBase), types); 
                 if (File.Exists(fileName)) {
-                    System.IO.FileStream fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Open);
+                    CommProtocolConfigBase config;
                     // DTD processing and external resolution are turned off while the file is
                     // read.
                     XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
-                    CommProtocolConfigBase config = (CommProtocolConfigBase)serializer.Deserialize(XmlReader.Create(fileStream, settings));
-                    // The stream is not closed if Deserialize throws; the exception is only
-                    // written to debug output.
-                    fileStream.Close();
+                    using (System.IO.FileStream fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Open)) {
+                        config = (CommProtocolConfigBase)serializer.Deserialize(XmlReader.Create(fileStream, settings));
+                    }
 
                     // クラスバージョン確認
                     String[] loadClassVersion = config.ClassVersion.Split('.');
                     String[] currentClassVersion = this.ClassVersion.Split('.');
                     // Loads only files with the same major version and a minor version no newer
-                    // than this class. The minor parts are compared as strings, so "10" sorts
-                    // before "9".
-                    if (loadClassVersion[0].Equals(currentClassVersion[0]) && loadClassVersion[1].CompareTo(currentClassVersion[1]) <= 0) {
+                    // than this class; a file without a version is taken as this class's.
+                    if (loadClassVersion[1].Equals(currentClassVersion[1]) && int.Parse(loadClassVersion[2]) <= int.Parse(currentClassVersion[2])) {
                         this.DeepCopy(config);
                         // A missing, unreadable or newer file returns false and leaves the
                         // constructor defaults in place.
@@ -290,9 +288,9 @@ namespace Dchecker.CommModule
                 XmlSerializer serializer = new XmlSerializer(typeof(CommProtocolConfigBase), types);
                 // FileMode.Create truncates any existing file; write errors only go to debug
                 // output, so the caller cannot tell the save failed.
-                System.IO.FileStream fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Create);
-                serializer.Serialize(fileStream, c);
-                fileStream.Close();
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Create)) {
+                    serializer.Serialize(fileStream, c);
+                }
             }
             catch (Exception e) {
                 StackFrame st = new StackFrame(true);

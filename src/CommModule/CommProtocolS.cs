@@ -141,16 +141,14 @@ namespace Dchecker.CommModule
                 if (SendCommand(sendData, sendData.Length) == sendData.Length) {
                     response = ReceiveResponse(recvLen, null, _config.RecvTextTimeout);
                     // The last reply byte must equal the BCC of all bytes before it; a reply that
-                    // fails the check is retried at once with no delay.
+                    // fails the check is retried after the retry interval.
                     if ((response != null) && (noBcc || (calcBcc(ref response, response.Length - 1, false) == response[response.Length - 1]))) {
                         return response;
                     }
                 }
-                else {
-                    // The retry interval only follows a send that did not write the full command;
-                    // a bad or missing reply retries right away.
-                    Thread.Sleep(_config.RecvRetryInterval);
-                }
+                // Every failed try, a short send or a bad or missing reply, waits the retry
+                // interval before the next.
+                Thread.Sleep(_config.RecvRetryInterval);
             }
 
             return null;

@@ -456,7 +456,13 @@ namespace Dchecker.Models
                         udpSender.Send(sendBytes, sendBytes.Length, new IPEndPoint(groupAddress, UDP_LOCAL_PORT));
                         IPEndPoint ep = new IPEndPoint(groupAddress, UDP_LOCAL_PORT);
 
-                        byte[] resp = udpSender.Receive(ref ep);
+                        byte[] resp;
+                        try {
+                            resp = udpSender.Receive(ref ep);
+                        }
+                        catch (SocketException) {
+                            continue;   // a receive timeout goes on to the next try
+                        }
                         if (ep != null && resp.Length == sendBytes.Length) {
                             respStr = ep.Address.ToString();
                             break;
