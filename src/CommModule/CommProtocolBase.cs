@@ -668,9 +668,14 @@ namespace Dchecker.CommModule {
                     cntForInt++;
                     var cmd = _sampCommands[key];
 
-                    // In protocol A, after a cycle ran out of time at _lastKey, this one goes on from
-                    // there; the indoor units before it were answered then and are filled in below.
-                    if (_sampInfo.Protocol.Equals("@") && isIndoorAdrCommand(cmd) && _lastKey > 0 && key < _lastKey) continue;
+                    // A protocolで、途中まで取れたならFailSafe処理には行かずに通信を終了する
+                    // The skipped indoor commands are sent again from the next cycle on: the stop
+                    // key is reset when the last command is reached, as after its reply below.
+                    if (_sampInfo.Protocol.Equals("@") && isIndoorAdrCommand(cmd) && _lastKey > 0 && key >= _lastKey)
+                    {
+                        if (cntForInt == _sampCommands.Count) _lastKey = 0;
+                        continue;
+                    }
 
 
                     // Once out of time, no more commands are sent; the loop only records where it
