@@ -392,7 +392,7 @@ namespace Dchecker.Models
 						return strconvert;
                     case (int)Conv.TableString312:
                         dblData = convertTable312(data);
-                        return strconvert;
+                        return dblData;
 					case (int)Conv.TableString313:      //0-7
 						strconvert = convertTable313(data);
 						return strconvert;
@@ -439,7 +439,7 @@ namespace Dchecker.Models
 						strconvert = convertTable317_330(data, 6, 1, true);
 						return strconvert;
 					case (int)Conv.TableString326:      //0-5   ※プラズマ制御
-						strconvert = convertTable317_330(data, 192, 2, true);
+						strconvert = convertTable317_330(data, 12, 2, true);
 						return strconvert;
 					case (int)Conv.TableString327:      //0-5   ※プラズマ制御
 						strconvert = convertTable317_330(data, 24, 3, true);
@@ -773,11 +773,14 @@ namespace Dchecker.Models
             {
                 char[] seps = new char[] { 's', 'd', 'f' };
                 string[] tmp = printfFormat.Split(seps, 2);
+                // The first 's', 'd' or 'f' is the conversion; the unit text after it is no part
+                // of the spec.
+                char conv = (tmp.Length > 1) ? printfFormat[tmp[0].Length] : ' ';
 
                 // Keeps only digits and dots, then splits on the dot. For example, "%05.2f" gives
                 // the parts "05" and "2".
-                string[] pf = System.Text.RegularExpressions.Regex.Replace(printfFormat, @"[^0-9.]", "").Split('.');
-                if (printfFormat.Contains("s"))
+                string[] pf = System.Text.RegularExpressions.Regex.Replace(tmp[0], @"[^0-9.]", "").Split('.');
+                if (conv == 's')
                 {
                     if(String.IsNullOrEmpty(pf[0]))
                     {
@@ -788,7 +791,7 @@ namespace Dchecker.Models
                         strFormat = "{0,"+ pf[0] +"}";
                     }
                 }
-                else if (printfFormat.Contains("d"))
+                else if (conv == 'd')
                 {
                     if (String.IsNullOrEmpty(pf[0]))
                     {
@@ -806,9 +809,9 @@ namespace Dchecker.Models
                         strFormat = "{0," + pf[0] + "}";
                     }
                 }
-                else if (printfFormat.Contains("f"))
+                else if (conv == 'f')
                 {
-                    if (String.IsNullOrEmpty(pf[1]))
+                    if (pf.Length < 2 || String.IsNullOrEmpty(pf[1]))
                     {
                         strFormat = "{0:f}";
                     }

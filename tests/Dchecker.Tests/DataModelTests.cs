@@ -57,6 +57,11 @@ namespace Dchecker.Tests
             // A signed two-byte value, low byte first, in tenths.
             LabelDefine ld = label((int)Conv.s8Byte, "%5.1f");
             Assert.Equal("-20.0", celsius.GetConvertedValue(ref ld, sample(0x4000, 0x38, 0xFF)));
+            // Only the letter after the width and precision picks the kind; the unit text follows it.
+            ld = label((int)Conv.s8Byte, "%.1fs");
+            Assert.Equal("-20.0 s", celsius.GetConvertedValue(ref ld, sample(0x4000, 0x38, 0xFF)));
+            ld = label((int)Conv.s8Byte, "%f");
+            Assert.Equal("-20.00", celsius.GetConvertedValue(ref ld, sample(0x4000, 0x38, 0xFF)));
 
             // A temperature (DataType 1) follows the unit setting.
             ld = label((int)Conv.uDivide10, "%5.1f");
@@ -79,6 +84,11 @@ namespace Dchecker.Tests
 
             LabelDefine ld = label((int)Conv.TableString201, "%s", 0, 1);
             Assert.Equal("MAN B", dcm.GetConvertedValue(ref ld, sample(0x4000, 0x01)));
+            // 312 is a signed number with four fractional bits; 326 the reversed field at bits 3..2.
+            ld = label((int)Conv.TableString312, "%.1f", 0, 1);
+            Assert.Equal("-2.5", dcm.GetConvertedValue(ref ld, sample(0x4000, 0xA8)));
+            ld = label((int)Conv.TableString326, "%d", 0, 1);
+            Assert.Equal("2", dcm.GetConvertedValue(ref ld, sample(0x4000, 0x04)));
             ld = label((int)Conv.TableStringAll, "%s", 0, 1);
             Assert.Equal(Properties.Resources.LblUnselected, dcm.GetConvertedValue(ref ld, sample(0x4000, 0x00)));
         }
