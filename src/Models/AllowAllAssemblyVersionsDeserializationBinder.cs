@@ -20,6 +20,7 @@ namespace Dchecker.Models
             int lb;
             for (lb = typeName.IndexOf('['); lb >= 0; lb = typeName.IndexOf('[', lb)) { 
                lb = typeName.IndexOf(',',lb);
+               if (lb < 0) break; // an array's brackets hold no assembly name
                int rb = typeName.IndexOf(']',lb);
                typeName = typeName.Remove(lb, rb - lb);
             }

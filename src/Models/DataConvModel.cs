@@ -704,19 +704,18 @@ namespace Dchecker.Models
                 customFiles.AddRange(Directory.GetFiles(customPath, "*" + DATA_EXT));
             }
 
+            string targetPath = _targetPath;
             if (locStr != "")
             {
-                // This changes _targetPath permanently, so repeated calls keep appending locStr to
-                // it.
-                _targetPath = _targetPath + "\\" + locStr;
+                targetPath = _targetPath + "\\" + locStr;
             }
 
             // When the folder is missing, null is returned and any custom files are ignored.
-            if (!Directory.Exists(_targetPath))
+            if (!Directory.Exists(targetPath))
             {
                 return null;
             }
-            List<string> allFiles = new List<string>(Directory.GetFiles(_targetPath));
+            List<string> allFiles = new List<string>(Directory.GetFiles(targetPath));
             List<KeyValuePair<string, string>> datNameList = new List<KeyValuePair<string, string>>();
             foreach (string fullPath in allFiles)
             {
@@ -823,14 +822,15 @@ namespace Dchecker.Models
                         {
                             foreach (LabelDefine ldLoopElmnt in lstLd)
                             {
+                                LabelDefine ldAdr = ldLoopElmnt.Clone();
                                 // $NUM is kept for address 255 so that the later expansion can
                                 // still replace it.
                                 if (i < IndoorAdr255) // 時刻判定用CloneでIndir.Adrは置き換えられてしまうので
                                 {
-                                    ldLoopElmnt.LabelStr = ldLoopElmnt.LabelStr.Replace(IndoorAdrNUM, i.ToString());
+                                    ldAdr.LabelStr = ldAdr.LabelStr.Replace(IndoorAdrNUM, i.ToString());
                                 }
-                                ldLoopElmnt.IndoorUnitAdr = i;
-                                txtLd.Add(ldLoopElmnt.Clone());
+                                ldAdr.IndoorUnitAdr = i;
+                                txtLd.Add(ldAdr);
                             }
                         }
                         lpFlg = false;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Dchecker.Models;
 using Xunit;
 
@@ -37,14 +38,17 @@ namespace Dchecker.Tests
         }
 
         [Fact]
-        public void ALoopKeepsItsRangeInTheLabelText()
+        public void ALoopKeepsItsRangeInTheLabelTextAndNumbersEachAddress()
         {
             var dcm = new DataConvModel(new SamplingInfo(""));
             var defs = new[] { new LabelDefine("#FOR") { Offset = 1, Bytes = 3, ConvId = 1 }, label(0, "%d"), new LabelDefine("#END") };
+            defs[1].LabelStr = "T$NUM";
             Assert.True(dcm.SaveLabelDefine("LOOP", defs, true, TestHome.Folder));
 
             LabelDefine loop = dcm.ParseLabelDefineLine(File.ReadAllLines(TestHome.Folder + "\\LOOP.txt")[0]);
             Assert.Equal(new[] { 1, 3, 1 }, new[] { loop.Offset, loop.Bytes, loop.ConvId });
+            LabelDefine[] read = dcm.ReadLabelDefine(TestHome.Folder + "\\LOOP.txt");
+            Assert.Equal(new[] { "T1", "T2" }, read.Where(ld => ld.DataId == "0x40").Select(ld => ld.LabelStr));
         }
 
         [Fact]

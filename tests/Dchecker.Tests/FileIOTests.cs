@@ -75,12 +75,16 @@ namespace Dchecker.Tests
             string locale = FileIO.GetLocStringFromLocaleIdent(LocaleIdent.En);
 
             Assert.True(dcm.SerializeLabelDefine("TEST", defs, true, io.CONV_FOLDER + "\\M\\" + locale));
-            LabelDefine[] loaded = new DataConvModel(si).LoadLabelDefine("TEST", locale);
+            dcm.GetLabelFileList("", locale);
+            Assert.Contains(new KeyValuePair<string, string>("TEST", "TEST"), dcm.GetLabelFileList("", locale));
+            LabelDefine[] loaded = dcm.LoadLabelDefine("TEST", locale);
 
             Assert.Single(loaded);
             Assert.Equal(1, loaded[0].Index);
             Assert.Equal("T1", loaded[0].LabelStr);
             Assert.Equal((int)Conv.s8Byte, loaded[0].ConvId);
+            // The binder takes array type names too, as in an array of definition arrays.
+            Assert.Single((LabelDefine[][])FileIO.DeserializeFromStream(FileIO.SerializeToStream(new[] { defs }, false), false));
         }
 
         [Fact]
