@@ -167,6 +167,10 @@ namespace Dchecker.Models
             {
                 StackFrame sf = new StackFrame(true);
                 string message = Path.GetFileName(sf.GetFileName()) + ":" + sf.GetFileLineNumber().ToString() + " " + e.Message;
+                if (string.IsNullOrEmpty(ErrorMessage))
+                {
+                    ErrorMessage = message;
+                }
             }
         }
 
@@ -773,9 +777,9 @@ namespace Dchecker.Models
                                 // ラベル削除を抑止
                                 if (ld.ConvId < 900)
                                 {
-                                    if (ld.LabelStr.Contains(delimiter))
+                                    if (ld.ConvertedValue.Contains(delimiter))
                                     {
-                                        ld.LabelStr = ld.LabelStr.Replace(delimiter, "_");  // 区切り文字"," を含んでいれば置き換え
+                                        ld.ConvertedValue = ld.ConvertedValue.Replace(delimiter, "_");  // 区切り文字"," を含んでいれば置き換え
                                     }
                                     sb.Append(delimiter);
                                     sb.Append(ld.ConvertedValue);

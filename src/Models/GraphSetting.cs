@@ -39,7 +39,10 @@ namespace Dchecker.Models
         }
 
         public GraphSetting Clone() {
-            return (GraphSetting) MemberwiseClone();
+            GraphSetting gs = (GraphSetting) MemberwiseClone();
+            gs.YAxisMinVal = (double[]) YAxisMinVal.Clone();
+            gs.YAxisMaxVal = (double[]) YAxisMaxVal.Clone();
+            return gs;
         }
     }
 }

@@ -76,7 +76,9 @@ namespace Dchecker.Models
         }
 
         public SystemSettings Clone() {
-            return (SystemSettings)MemberwiseClone();
+            SystemSettings ss = (SystemSettings)MemberwiseClone();
+            ss.DefaultGraphSetting = DefaultGraphSetting?.Clone();
+            return ss;
         }
     }
 }

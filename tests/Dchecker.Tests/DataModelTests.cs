@@ -52,6 +52,20 @@ namespace Dchecker.Tests
         }
 
         [Fact]
+        public void ClonedSettingsChangeApartFromTheirOriginal()
+        {
+            var gs = new GraphSetting();
+            GraphSetting gsCopy = gs.Clone();
+            gsCopy.YAxisMaxVal[0] = 50;
+            Assert.True(gsCopy.IsChanged(gs));
+
+            var ss = new SystemSettings();
+            SystemSettings ssCopy = ss.Clone();
+            ssCopy.DefaultGraphSetting.XAxisRange = 20;
+            Assert.True(ssCopy.IsChanged(ss));
+        }
+
+        [Fact]
         public void ConvertedValuesFollowTheConversionAndTheUnitSetting()
         {
             var si = new SamplingInfo("k") { Protocol = "M" };
