@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Dchecker.Models;
 using Xunit;
 
@@ -37,14 +38,31 @@ namespace Dchecker.Tests
         }
 
         [Fact]
-        public void ALoopKeepsItsRangeInTheLabelText()
+        public void ALoopKeepsItsRangeInTheLabelTextAndNumbersEachAddress()
         {
             var dcm = new DataConvModel(new SamplingInfo(""));
             var defs = new[] { new LabelDefine("#FOR") { Offset = 1, Bytes = 3, ConvId = 1 }, label(0, "%d"), new LabelDefine("#END") };
+            defs[1].LabelStr = "T$NUM";
             Assert.True(dcm.SaveLabelDefine("LOOP", defs, true, TestHome.Folder));
 
             LabelDefine loop = dcm.ParseLabelDefineLine(File.ReadAllLines(TestHome.Folder + "\\LOOP.txt")[0]);
             Assert.Equal(new[] { 1, 3, 1 }, new[] { loop.Offset, loop.Bytes, loop.ConvId });
+            LabelDefine[] read = dcm.ReadLabelDefine(TestHome.Folder + "\\LOOP.txt");
+            Assert.Equal(new[] { "T1", "T2" }, read.Where(ld => ld.DataId == "0x40").Select(ld => ld.LabelStr));
+        }
+
+        [Fact]
+        public void ClonedSettingsChangeApartFromTheirOriginal()
+        {
+            var gs = new GraphSetting();
+            GraphSetting gsCopy = gs.Clone();
+            gsCopy.YAxisMaxVal[0] = 50;
+            Assert.True(gsCopy.IsChanged(gs));
+
+            var ss = new SystemSettings();
+            SystemSettings ssCopy = ss.Clone();
+            ssCopy.DefaultGraphSetting.XAxisRange = 20;
+            Assert.True(ssCopy.IsChanged(ss));
         }
 
         [Fact]
@@ -57,6 +75,11 @@ namespace Dchecker.Tests
             // A signed two-byte value, low byte first, in tenths.
             LabelDefine ld = label((int)Conv.s8Byte, "%5.1f");
             Assert.Equal("-20.0", celsius.GetConvertedValue(ref ld, sample(0x4000, 0x38, 0xFF)));
+            // Only the letter after the width and precision picks the kind; the unit text follows it.
+            ld = label((int)Conv.s8Byte, "%.1fs");
+            Assert.Equal("-20.0 s", celsius.GetConvertedValue(ref ld, sample(0x4000, 0x38, 0xFF)));
+            ld = label((int)Conv.s8Byte, "%f");
+            Assert.Equal("-20.00", celsius.GetConvertedValue(ref ld, sample(0x4000, 0x38, 0xFF)));
 
             // A temperature (DataType 1) follows the unit setting.
             ld = label((int)Conv.uDivide10, "%5.1f");
@@ -79,6 +102,11 @@ namespace Dchecker.Tests
 
             LabelDefine ld = label((int)Conv.TableString201, "%s", 0, 1);
             Assert.Equal("MAN B", dcm.GetConvertedValue(ref ld, sample(0x4000, 0x01)));
+            // 312 is a signed number with four fractional bits; 326 the reversed field at bits 3..2.
+            ld = label((int)Conv.TableString312, "%.1f", 0, 1);
+            Assert.Equal("-2.5", dcm.GetConvertedValue(ref ld, sample(0x4000, 0xA8)));
+            ld = label((int)Conv.TableString326, "%d", 0, 1);
+            Assert.Equal("2", dcm.GetConvertedValue(ref ld, sample(0x4000, 0x04)));
             ld = label((int)Conv.TableStringAll, "%s", 0, 1);
             Assert.Equal(Properties.Resources.LblUnselected, dcm.GetConvertedValue(ref ld, sample(0x4000, 0x00)));
         }
