@@ -314,13 +314,15 @@ namespace Dchecker.ViewModels
 
         /// <summary>
         /// Returns false when no record is loaded, including an ADD without a template. Otherwise
-        /// it compares the current fields with the last loaded or saved record.
+        /// it compares the current fields with the last loaded or saved record; a cleared Id is a
+        /// change.
         /// </summary>
         public bool IsChanged()
         {
             if (WorkingCustInfo == null)
                 return false;
-            return Save(false).IsChanged(WorkingCustInfo);
+            CustomerInfo current = Save(false);
+            return current == null || current.IsChanged(WorkingCustInfo);
         }
 
         protected override void Dispose(bool disposing)

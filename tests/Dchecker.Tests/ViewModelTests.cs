@@ -29,6 +29,9 @@ namespace Dchecker.Tests
             Assert.Equal("New customer", FileIO.GetInstance().ReadCustomerInfo("VM-CUST").Name);
             // Now it is taken.
             Assert.False(vm.IsValidId);
+            // Clearing the Id of the saved record is a change.
+            vm.Id = "";
+            Assert.True(vm.IsChanged());
         }
 
         [Theory]
