@@ -2077,9 +2077,9 @@ namespace Dchecker.ViewModels
             foreach (string labelStr in iMap.Keys) {
                 Dictionary<int, String> adrValMap = iMap[labelStr];
                 DataRow dr = DataTableIndoorUnit.NewRow();
-                // A row has one label cell plus as many cells as this label has addresses.
-                // Addresses past that count, or not in the unit list, are dropped.
-                string[] values = new string[1 + adrValMap.Count];
+                // A row has one label cell plus one cell per unit column; a unit without this
+                // label leaves its cell empty, and addresses not in the unit list are dropped.
+                string[] values = new string[1 + indoorIdList.Count];
                 values[0] = labelStr;
 
                 foreach (int adr in adrValMap.Keys) {
@@ -2096,7 +2096,7 @@ namespace Dchecker.ViewModels
             foreach (string labelStr in eMap.Keys) {
                 Dictionary<int, String> adrValMap = eMap[labelStr];
                 DataRow dr = DataTableBoostUnit.NewRow();
-                string[] values = new string[1 + adrValMap.Count];
+                string[] values = new string[1 + boostIdList.Count];
                 values[0] = labelStr;
 
                 foreach (int x in adrValMap.Keys) {

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using Dchecker.Models;
 using Dchecker.ViewModels;
@@ -59,6 +61,20 @@ namespace Dchecker.Tests
             Assert.Contains(vm.WorkingSampInfo.DataKey, FileIO.GetInstance().GetSampDataList(FileIO.GetInstance().ReadCustomerInfo(custId)));
             // The chosen refrigerant goes into the map's own copy of its labels.
             Assert.True(File.Exists(FileIO.GetInstance().GetSampInfoFolder(vm.WorkingSampInfo) + "\\" + vm.WorkingSampInfo.LabelDefineName + ".ldd"));
+        }
+
+        [Fact]
+        public void AUnitGridKeepsAValueOfALaterUnitWhenAnEarlierUnitLacksTheLabel()
+        {
+            var vm = new DataViewWindowViewModel { WorkingSampInfo = new SamplingInfo("") { Protocol = "M" } };
+            vm.WorkingSampInfo.IndoorUnitAdr.AddRange(new byte[] { 1, 2, 3 });
+            var labels = new List<LabelDefine>
+            {
+                new LabelDefine("0x40") { IndoorUnitAdr = 1, LabelStr = "[1] Temp", ConvertedValue = "20.0" },
+                new LabelDefine("0x40") { IndoorUnitAdr = 3, LabelStr = "[3] Temp", ConvertedValue = "23.0" },
+            };
+            Assert.True(vm.BuildMultiUnitData(labels, new List<int> { 1, 2, 3 }));
+            Assert.Equal(new object[] { "Temp", "20.0", DBNull.Value, "23.0" }, vm.DataTableIndoorUnit.Rows[0].ItemArray);
         }
 
         [Fact]
