@@ -142,7 +142,7 @@ namespace Dchecker.ViewModels
                 // The key order must match the PrimaryKey order: _Protocol, _Locale,
                 // _LabelDefineName, _FullOrSimple. A row already in the table is skipped, so
                 // reloading without forceReload keeps the edits already made.
-                string[] searchKey = { locale, ident, destination, outputName };
+                string[] searchKey = { locale, ident.Substring(0, 2), outputName, destination };
                 if (!dt.Rows.Contains(searchKey))
                 {
                     DataRow newRow = dt.NewRow();
