@@ -233,9 +233,9 @@ namespace Dchecker.ViewModels
             //-----------------------------------
             if (WorkingSampInfo.LogInterval > 0) {
                 // The range scales with the log interval using integer division. LogInterval 10
-                // gives 60 * 2 = 120 minutes, 5 gives 60 minutes, and any value below 5 gives 0. A
-                // value of 0 or less leaves the default DataKeepMaxForOffline.
-                _actualDataRangeMinuteMax = 60 * (WorkingSampInfo.LogInterval / 5);
+                // gives 60 * 2 = 120 minutes, 5 gives 60 minutes, and a value below 5 counts as
+                // 5. A value of 0 or less leaves the default DataKeepMaxForOffline.
+                _actualDataRangeMinuteMax = 60 * (Math.Max(5, WorkingSampInfo.LogInterval) / 5);
             }
             // The widest range is set first, so the range setters' cursor clamping runs against
             // everything loaded. LoadSampDataList then narrows it.
