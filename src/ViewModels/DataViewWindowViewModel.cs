@@ -639,7 +639,7 @@ namespace Dchecker.ViewModels
         }
         public bool IsAnalogChartItem(int index)
         {
-            string istr = (index + 1).ToString("D4");
+            string istr = (index + 1).ToString().PadLeft(4);
             foreach (string str in AnalogItems) {
                 if (str.StartsWith(istr)) {
                     return true;
@@ -683,7 +683,7 @@ namespace Dchecker.ViewModels
         }
         public bool IsDigitalChartItem(int index)
         {
-            string istr = (index + 1).ToString("D4");
+            string istr = (index + 1).ToString().PadLeft(4);
             foreach (string str in DigitalItems) {
                 if (str.StartsWith(istr)) {
                     return true;
