@@ -1262,9 +1262,9 @@ namespace Dchecker.ViewModels
             {
                 return null;
             }
-            // A "#"-prefixed first entry shifts the grid index by one. A clone is returned, so
-            // changes must go back through UpdateLabelDefine.
-            if (WorkingLabelDefines.Count > 0 && WorkingLabelDefines[0].DataId.StartsWith("#"))
+            // A "#2" header first entry, which ShowTable does not show, shifts the grid index by
+            // one. A clone is returned, so changes must go back through UpdateLabelDefine.
+            if (WorkingLabelDefines.Count > 0 && WorkingLabelDefines[0].DataId.StartsWith("#2"))
             {
                 index++;
             }
