@@ -392,6 +392,7 @@ namespace Dchecker.ViewModels
                 List<DiagProcModel.DiagResult> results = diagModel.Diagnosis(dateStr, labelDataList);
                 ClassifyResults(results);
             }
+            diagModel.Dispose();
 
             return true;
         }
@@ -562,6 +563,7 @@ namespace Dchecker.ViewModels
             ResultData34 = null;
             ResultData35 = null;
             ResultData41 = null;
+            base.Dispose(disposing);
         }
     }
 }
