@@ -130,7 +130,7 @@ namespace Dchecker.ViewModels
                 ldstbd.Add((string)r.ItemArray[0],l);
             }
             
-            Decimal auto = 0;
+            Decimal auto = dt.Rows.Count;
             for (var i = 0; i < ldtb.Rows.Count; i++)
             {
                 DataRow sourceRow = ldtb.Rows[i];
@@ -310,7 +310,8 @@ namespace Dchecker.ViewModels
         }
         protected override void Dispose(bool disposing)
         {
-            _dataTable.Dispose();
+            if (_dataTable != null)
+                _dataTable.Dispose();
         }
     }
     

@@ -886,7 +886,8 @@ namespace Dchecker.ViewModels
 
         protected override void Dispose(bool disposing)
         {
-            _dataTable.Dispose();
+            if (_dataTable != null)
+                _dataTable.Dispose();
             WorkingLabelDefines = null;
             LabelDefinesStack = null;
         }
@@ -1465,9 +1466,9 @@ namespace Dchecker.ViewModels
                         resultIndex = ld.Index;
                         _popupItems.Add(new PopupItem(ld.Index.ToString(), "ConvID is incorrect."));
                     }
-                    // Counts ConvId 801 to 803. Once a second one is seen, every following data
+                    // Counts ConvId 800 to 803. Once a second one is seen, every following data
                     // line adds the message again.
-                    if (ld.ConvId > 800 && ld.ConvId <= 803)//800-803:冷媒種別
+                    if (ld.ConvId >= 800 && ld.ConvId <= 803)//800-803:冷媒種別
                     {
                         existsRefrigCount++;
                     }
@@ -1633,9 +1634,9 @@ namespace Dchecker.ViewModels
                 _usedColorTableD[i] = -1;
             }
 
-            // Starts at 1, so the entry at position 0 is never counted. Disabled lines and
-            // out-of-range slots are ignored.
-            for (int i = 1; i < WorkingLabelDefines.Count; i++)
+            // Starts at 0, so the first line of a table without a header is counted too; a
+            // header has no data kind. Disabled lines and out-of-range slots are ignored.
+            for (int i = 0; i < WorkingLabelDefines.Count; i++)
             {
                 var ld = WorkingLabelDefines[i];
 

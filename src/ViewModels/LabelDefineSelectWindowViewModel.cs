@@ -278,7 +278,7 @@ namespace Dchecker.ViewModels
                 localeRows.Add(dr);
             }
 
-            decimal _seq = 0;
+            decimal _seq = datatable.Rows.Count;
             for (int i = 0; i < fileList.Count; i++)
             {
                 string firstLine = null;
