@@ -233,9 +233,9 @@ namespace Dchecker.ViewModels
             //-----------------------------------
             if (WorkingSampInfo.LogInterval > 0) {
                 // The range scales with the log interval using integer division. LogInterval 10
-                // gives 60 * 2 = 120 minutes, 5 gives 60 minutes, and any value below 5 gives 0. A
-                // value of 0 or less leaves the default DataKeepMaxForOffline.
-                _actualDataRangeMinuteMax = 60 * (WorkingSampInfo.LogInterval / 5);
+                // gives 60 * 2 = 120 minutes, 5 gives 60 minutes, and a value below 5 counts as
+                // 5. A value of 0 or less leaves the default DataKeepMaxForOffline.
+                _actualDataRangeMinuteMax = 60 * (Math.Max(5, WorkingSampInfo.LogInterval) / 5);
             }
             // The widest range is set first, so the range setters' cursor clamping runs against
             // everything loaded. LoadSampDataList then narrows it.
@@ -639,7 +639,7 @@ namespace Dchecker.ViewModels
         }
         public bool IsAnalogChartItem(int index)
         {
-            string istr = (index + 1).ToString("D4");
+            string istr = (index + 1).ToString().PadLeft(4);
             foreach (string str in AnalogItems) {
                 if (str.StartsWith(istr)) {
                     return true;
@@ -683,7 +683,7 @@ namespace Dchecker.ViewModels
         }
         public bool IsDigitalChartItem(int index)
         {
-            string istr = (index + 1).ToString("D4");
+            string istr = (index + 1).ToString().PadLeft(4);
             foreach (string str in DigitalItems) {
                 if (str.StartsWith(istr)) {
                     return true;
@@ -2077,9 +2077,9 @@ namespace Dchecker.ViewModels
             foreach (string labelStr in iMap.Keys) {
                 Dictionary<int, String> adrValMap = iMap[labelStr];
                 DataRow dr = DataTableIndoorUnit.NewRow();
-                // A row has one label cell plus as many cells as this label has addresses.
-                // Addresses past that count, or not in the unit list, are dropped.
-                string[] values = new string[1 + adrValMap.Count];
+                // A row has one label cell plus one cell per unit column; a unit without this
+                // label leaves its cell empty, and addresses not in the unit list are dropped.
+                string[] values = new string[1 + indoorIdList.Count];
                 values[0] = labelStr;
 
                 foreach (int adr in adrValMap.Keys) {
@@ -2096,7 +2096,7 @@ namespace Dchecker.ViewModels
             foreach (string labelStr in eMap.Keys) {
                 Dictionary<int, String> adrValMap = eMap[labelStr];
                 DataRow dr = DataTableBoostUnit.NewRow();
-                string[] values = new string[1 + adrValMap.Count];
+                string[] values = new string[1 + boostIdList.Count];
                 values[0] = labelStr;
 
                 foreach (int x in adrValMap.Keys) {

@@ -130,7 +130,7 @@ namespace Dchecker.ViewModels
                 ldstbd.Add((string)r.ItemArray[0],l);
             }
             
-            Decimal auto = 0;
+            Decimal auto = dt.Rows.Count;
             for (var i = 0; i < ldtb.Rows.Count; i++)
             {
                 DataRow sourceRow = ldtb.Rows[i];
@@ -142,7 +142,7 @@ namespace Dchecker.ViewModels
                 // The key order must match the PrimaryKey order: _Protocol, _Locale,
                 // _LabelDefineName, _FullOrSimple. A row already in the table is skipped, so
                 // reloading without forceReload keeps the edits already made.
-                string[] searchKey = { locale, ident, destination, outputName };
+                string[] searchKey = { locale, ident.Substring(0, 2), outputName, destination };
                 if (!dt.Rows.Contains(searchKey))
                 {
                     DataRow newRow = dt.NewRow();
@@ -310,7 +310,8 @@ namespace Dchecker.ViewModels
         }
         protected override void Dispose(bool disposing)
         {
-            _dataTable.Dispose();
+            if (_dataTable != null)
+                _dataTable.Dispose();
         }
     }
     
