@@ -237,17 +237,6 @@ namespace Dchecker.Views
             // ウインドウ状態(大きさ)を親ウインドウに渡す
             this.Owner.WindowState = this.WindowState;
 
-            // 保存計測中なら1周期が終わるまで閉じられない
-            if (vm.Recording)
-            {
-                // While a recording cycle is running, the method returns before cancelling the
-                // tasks and stopping sampling. The close is not cancelled, so the window still
-                // closes, but those steps are skipped.
-                if (vm.WorkingSampInfo.LogCounter > 0 && vm.WorkingSampInfo.LoggingDone == false)
-                {
-                    return;
-                }
-            }
             // ウィンドウを閉じられる直前
 
             if (autoReloadTaskTokenSource != null)
@@ -259,6 +248,18 @@ namespace Dchecker.Views
             if (vm.MonitorTaskTokenSource != null)
             {
                 vm.MonitorTaskTokenSource.Cancel();
+            }
+
+            // 保存計測中なら1周期が終わるまで閉じられない
+            if (vm.Recording)
+            {
+                // While a recording cycle is running, this window's tasks are cancelled above, but
+                // sampling is not stopped and the logger keeps its session: the caller reopens the
+                // data view while DataProcModel still reports Logging.
+                if (vm.WorkingSampInfo.LogCounter > 0 && vm.WorkingSampInfo.LoggingDone == false)
+                {
+                    return;
+                }
             }
 
             // 計測モニターを進行中であれば、中断を指示する
@@ -574,7 +575,13 @@ namespace Dchecker.Views
             }
             // カーソルIDのリセット
             vm.CursorTimeCString = String.Empty;
-            // 診断結果ウィンドウ
+            // 診断結果ウィンドウ: Window_Closing closes only the one held here, so an earlier
+            // one is closed before it is replaced.
+            if (diagResultWin != null)
+            {
+                diagResultWin.ForceClose = true;
+                diagResultWin.Close();
+            }
             diagResultWin = new DiagnosisWindow();
             (diagResultWin.DataContext as DiagnosisWindowViewModel).ParentViewModel = vm;
             // The diagnosis window has no owner, so it can be placed on its own. Window_Closing
