@@ -17,8 +17,8 @@ namespace Dchecker.Views
         public static bool NeedVaccum = false;
 
         /// <summary>
-        /// The view model is created with the dialog and disposed only by the cancel handler, so
-        /// closing the window any other way does not dispose it.
+        /// The view model is created with the dialog and disposed when the window closes, by the
+        /// cancel button or the title bar.
         /// </summary>
         private LabelDefineSelectWindowViewModel vm = null;
 
@@ -29,6 +29,7 @@ namespace Dchecker.Views
 		{
 			InitializeComponent();
 			vm = new LabelDefineSelectWindowViewModel();
+			Closed += (sender, e) => vm.Dispose();
 		}
 
 		/// <summary>
@@ -47,9 +48,6 @@ namespace Dchecker.Views
 		/// <param name="e"></param>
 		private void buttonCancel_Click(object sender, RoutedEventArgs e)
 		{
-            // Dispose runs before Close so the view model's resources are released while the
-            // window still exists.
-            vm.Dispose();
 			Close();
 		}
 
@@ -89,9 +87,8 @@ namespace Dchecker.Views
 
 					Mouse.OverrideCursor = null;
 
-					// Whatever the outcome, the handler still rebuilds the database and cleans the
-					// folder below, so a cancelled or failed extraction is followed by the same
-					// rebuild as a successful one.
+					// A cancelled or failed extraction shows its message and returns; only a
+					// successful one is followed by the rebuild and the cleaning below.
 					if (ret == null)
 					{
 						// キャンセル
@@ -109,6 +106,7 @@ namespace Dchecker.Views
 							Result = MessageBoxResult.OK
 						};
 						box.ShowDialog();
+						return;
 					}
 					else if (ret == false)
 					{
@@ -127,6 +125,7 @@ namespace Dchecker.Views
 							Result = MessageBoxResult.OK
 						};
 						box.ShowDialog();
+						return;
 					}
 					// 再読込み
 					vm.RebuildDatabase(this, false);
