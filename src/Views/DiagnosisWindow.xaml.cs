@@ -16,6 +16,7 @@ namespace Dchecker.Views
 		private DiagnosisWindowViewModel vm;
 		public bool ForceClose;
 		private DataViewWindow parentWindow;
+		private Task diagTask;
 		public DataViewWindow ParentWindow { set { parentWindow = value; if (vm != null) vm.ParentWindow = value; } }
 
 	    /// <summary>
@@ -100,6 +101,9 @@ namespace Dchecker.Views
 		/// </summary>
 		private void ButtonDiagStart_Click(object sender, RoutedEventArgs e)
 		{
+			// A stopped run's worker may still be inside its diagnosis call; a new run starts only
+			// once it has ended, since both would share the cancel flag and the results.
+			if (diagTask != null && !diagTask.IsCompleted) return;
 			// Clearing first means that results from an earlier run never mix with the rows of a
 			// new run.
 			ButtonDiagClear_Click(sender, e);
@@ -124,7 +128,7 @@ namespace Dchecker.Views
 			// If the selected value does not parse, the interval is 0. In online mode that runs a
 			// diagnosis on every 100 ms pass.
 			Int32.TryParse((string)ComboBoxInterval.SelectedValue, out intInterval);
-			var diagTask = new Task(DiagProc, intInterval);
+			diagTask = new Task(DiagProc, intInterval);
 			diagTask.Start();
 
 			// Only history runs get a separate display task, which repaints the grids every 3
