@@ -118,8 +118,8 @@ namespace Dchecker.Views
                 if (counter >= 8) { pIdx++; counter = 0; }
             }
 
-            // Boost Units
-            counter = 0;
+            // Boost Units start on a row of their own, after a partly filled indoor row.
+            if (counter > 0) { pIdx++; counter = 0; }
             for (int i = 0; i < si.BoostUnitNum; i++)
             {
                 if (pIdx >= panels.Length) { break; };
@@ -182,7 +182,9 @@ namespace Dchecker.Views
                     {
                         var uc = (AirconUnitUserControl)panel.Children[i];
                         int address = -1;
-                        int.TryParse(uc.TextBoxAddress.Text, out address);
+                        // A blank address (the address list was shorter than the unit count)
+                        // stays -1, so that unit is skipped below.
+                        if (!int.TryParse(uc.TextBoxAddress.Text, out address)) address = -1;
 
                         // The outdoor unit is written without looking at its address.
                         if (uc.UnitMode == AirconUnitUserControl.Mode.OU)
