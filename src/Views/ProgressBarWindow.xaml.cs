@@ -58,7 +58,10 @@ namespace Dchecker.Views
 		private void _backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			//ウインドウを閉じます
-			this.Close();
+			// While the dialog is up, its result tells the caller whether the action ran through
+			// (ShowDialog gives true) or threw (false); once closed by the user it stays closed.
+			if (this.IsVisible) this.DialogResult = (e.Error == null);
+			else this.Close();
 		}
 	}
 }
