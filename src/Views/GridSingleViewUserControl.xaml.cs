@@ -30,7 +30,8 @@ namespace Dchecker.Views {
         }
         /// <summary>
         /// Static, so every instance shares one view model and IndexToBrushConverter reads it from
-        /// here; the last SetParentViewModel call wins and any Dispose clears it for all.
+        /// here; the last SetParentViewModel call wins and Dispose of an instance subscribed to it
+        /// clears it for all.
         /// </summary>
         public static DataViewWindowViewModel ParentVM {
             get;
@@ -41,6 +42,8 @@ namespace Dchecker.Views {
          ///</summary>
         public DataGridColumnDefine[] ColumnDefs;
         private bool gridSetup = false;
+        // The view model this instance subscribed to, which Dispose unsubscribes from.
+        private DataViewWindowViewModel subscribedVM;
 
         /// <summary>
         /// Call before the grids are first shown: setupGrids reads ColumnDefs once and builds
@@ -48,7 +51,8 @@ namespace Dchecker.Views {
         /// </summary>
         public void SetParentViewModel(DataViewWindowViewModel vm, VMode mode) {
             ParentVM = vm;
-            ParentVM.PropertyChanged += DataViewWindowViewModel_PropertyChanged;
+            subscribedVM = vm;
+            subscribedVM.PropertyChanged += DataViewWindowViewModel_PropertyChanged;
             ViewMode = mode;
             if (ViewMode == VMode.EDIT_MODE) {
                 ColumnDefs = ColumnDefsForEdit;
@@ -118,9 +122,10 @@ namespace Dchecker.Views {
         }
 
         public void Dispose() {
-            if (ParentVM != null) {
-                ParentVM.PropertyChanged -= DataViewWindowViewModel_PropertyChanged;
-                ParentVM = null;
+            if (subscribedVM != null) {
+                subscribedVM.PropertyChanged -= DataViewWindowViewModel_PropertyChanged;
+                if (ParentVM == subscribedVM) ParentVM = null;
+                subscribedVM = null;
             }
         }
 
@@ -170,7 +175,7 @@ namespace Dchecker.Views {
         ///</summary>
         public void DataViewWindowViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
             // Events can still arrive after the shared view model was cleared by another instance;
-            // this unsubscribes nothing further and simply stops.
+            // this instance then unsubscribes from its own view model and stops.
             if (ParentVM == null) {
                 this.Dispose();
                 return;
@@ -218,8 +223,8 @@ namespace Dchecker.Views {
             ParentVM.BuildGridData(rebuild || gridMaxChanged);
             if (VMode.SHOW_ALL.Equals(this.ViewMode) && this.MaxColumnCount > 1) {
                 // The lower row is shown only when indoor or boost tables hold rows, e.g. 0 + 3
-                // rows shows it.
-                this.IndoorRowVisibility(0 < ParentVM.DataTableIndoorUnit.Rows.Count + ParentVM.DataTableBoostUnit.Rows.Count);
+                // rows shows it; the argument means hide.
+                this.IndoorRowVisibility(0 == ParentVM.DataTableIndoorUnit.Rows.Count + ParentVM.DataTableBoostUnit.Rows.Count);
             }
             // Flags are cleared only after a build; the early return above leaves them set for the
             // next change.
@@ -319,8 +324,8 @@ namespace Dchecker.Views {
                     if (colIndex == 2) {
                         if (ld.DataKind == "A" || ld.DataKind == "D") {
                             int rgbIndex = -1;
-                            if (!string.IsNullOrEmpty(value)) {
-                                int.TryParse(value, out rgbIndex);
+                            if (!string.IsNullOrEmpty(value) && !int.TryParse(value, out rgbIndex)) {
+                                rgbIndex = -1;
                             }
                             // An empty or unparsable cell counts as off, so a click takes the next
                             // free colour; a set colour is switched off to -1 and then released
