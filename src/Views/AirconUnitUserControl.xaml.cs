@@ -77,6 +77,8 @@ namespace Dchecker.Views
 				}
 				finally
 				{
+					// Each resource read gives a new bitmap, so it is disposed once copied.
+					bmp.Dispose();
 					bmp = null;
 					// GetHbitmap creates a new GDI handle on every call, and it must be freed here
 					// or each control would leak one.

@@ -339,7 +339,8 @@ namespace Dchecker.Views
                 DataGridCell cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(colIndex);
                 if (cell == null)
                 {
-                    // コンテナが見つからなければもう一度取得
+                    // コンテナが見つからなければ列までスクロールしてもう一度取得
+                    dg.ScrollIntoView(row.Item, dg.Columns[colIndex]);
                     cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(colIndex);
                 }
                 

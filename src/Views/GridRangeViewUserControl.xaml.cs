@@ -144,6 +144,7 @@ namespace Dchecker.Views
                     if (define == null) continue;
                     DataGrid.Columns[i].Header = dt.Columns[i].ColumnName+":"+define.LabelStr;
                     colDefs[i] = new DataGridColumnDefine(dt.Columns[i].ColumnName, "Text", 100, true, true, false, 0, HorizontalAlignment.Center, "");
+                    DataGrid.Columns[i].Width = colDefs[i].Width;
                 }
 
             }
