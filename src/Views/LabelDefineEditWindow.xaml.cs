@@ -778,7 +778,7 @@ namespace Dchecker.Views
 
                 try
                 {
-                    DataRowView drv = dg.SelectedItems[0] as DataRowView;
+                    DataRowView drv = e.Row.Item as DataRowView;
                     List<LabelDefine> ldefs = convertDataGridViewToLabelDefine(drv, col, o);
                     // The view model is updated only when the converted row differs from its
                     // stored entry; no undo entry is pushed here.
@@ -904,8 +904,9 @@ namespace Dchecker.Views
         }
 
         /// <summary>
-        /// Writes clipboard lines downward from the current cell's row, each onto an existing row.
-        /// Returns the number of lines, or 0 when anything throws.
+        /// Writes clipboard lines downward from the current cell's row, each onto an existing row;
+        /// lines past the last row are dropped. Returns the number of lines, or 0 when anything
+        /// throws.
         /// </summary>
         private int pasteClipboard(DataGrid dg)
         {
@@ -918,7 +919,7 @@ namespace Dchecker.Views
                 string[] clipElems = ((string)Clipboard.GetData("LabelEditorData")).Replace("\r", "").Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
                 int clipLength = clipElems.Count();
 
-                for (int i = 0; i < clipLength; i++)
+                for (int i = 0; i < clipLength && row + i < dg.Items.Count; i++)
                 {
                     int r = row + i;
                     var d = dg.Items[r];
