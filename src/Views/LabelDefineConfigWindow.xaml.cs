@@ -142,8 +142,9 @@ namespace Dchecker.Views
             foreach(DataRowView item in dataGrid.SelectedItems)
             {
                 dataGridRow = DataGridViewHelper.GetRow(dataGrid, dataGrid.Items.IndexOf(item));
-                // Only columns from 7 on are toggled; hidden rows are skipped.
-                if (dataGridRow.Visibility == Visibility.Visible && col >= 7)
+                // Only columns from 7 on are toggled; hidden rows are skipped. A row with no
+                // container (scrolled out of view) is still toggled.
+                if ((dataGridRow == null || dataGridRow.Visibility == Visibility.Visible) && col >= 7)
                 {
                     DataRow dr = item.Row;
                     
@@ -156,7 +157,7 @@ namespace Dchecker.Views
                     vm.UpdateDataTableValue(dr, col, !val);
                     int dataGridRowIndex = dataGrid.Items.IndexOf(item);
                     DataGridCell dataGridCell = DataGridViewHelper.GetCell(dataGrid, dataGridRowIndex, col);
-                    if (dataGridCell.Content.GetType() == typeof(TextBlock))
+                    if (dataGridCell != null && dataGridCell.Content.GetType() == typeof(TextBlock))
                     {
                         TextBlock tb = (TextBlock)dataGridCell.Content;
                         // The cell brush is set by hand because the change is made in the table

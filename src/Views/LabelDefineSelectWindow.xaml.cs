@@ -559,7 +559,7 @@ namespace Dchecker.Views
 			foreach (System.Data.DataRowView aRow in dataGrid.SelectedItems)
 			{
 				row = DataGridViewHelper.GetRow(dataGrid, dataGrid.Items.IndexOf(aRow));
-				if (row.Visibility == Visibility.Visible)
+				if (row == null || row.Visibility == Visibility.Visible)
 				{
 					if (columnIndex == 1)
 					{
