@@ -270,7 +270,8 @@ namespace Dchecker.Views
                 }
                 catch (Exception)
                 {
-                    // Do  nothing.
+                    // The rows before the failing one stay replicated.
+                    new MessageBoxEx() { TextBlock = { Inlines = { "Replication failed. Some of the selected data was not replicated." } }, Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner, Button = MessageBoxButton.OK, Image = MessageBoxImage.Error, Result = MessageBoxResult.OK }.ShowDialog();
                 }
                 if (this.vm.ShowTable(forceReload:true) && this.DataGrid != null)
                     this.vm.ShowTable(forceReload:true);
@@ -586,6 +587,9 @@ namespace Dchecker.Views
                 Mouse.OverrideCursor = Cursors.Wait;
 
                 DataConvModel conv1 = new DataConvModel(new SamplingInfo(""));
+                // Packages that failed or lack a file; the worker fills this, and it is shown once
+                // the worker ends.
+                HashSet<string> failed = new HashSet<string>();
 
                 new ProgressBarWindow("Zipping Files ...", () =>
                 {
@@ -634,13 +638,14 @@ namespace Dchecker.Views
                                 try
                                 {
                                     // A missing file or a failed copy leaves that file out of the
-                                    // package; the other files still go in.
+                                    // package; the other files still go in, and a failed copy is
+                                    // reported.
                                     if (File.Exists(fullpath))
                                         File.Copy(fullpath, tempSubDir + "\\" + name);
                                 }
                                 catch (Exception)
                                 {
-                                    // Do nothing.
+                                    failed.Add(zipTargetFiles[i]);
                                 }
                             }
                             // The whole Storage tree is compressed, so the entry paths start at
@@ -649,7 +654,7 @@ namespace Dchecker.Views
                         }
                         catch (Exception)
                         {
-                            // Do nothing.
+                            failed.Add(zipTargetFiles[i]);
                         }
                         finally
                         {
@@ -658,6 +663,8 @@ namespace Dchecker.Views
                         }
                     }
                 }) { Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner }.ShowDialog();
+                if (failed.Count > 0)
+                    new MessageBoxEx() { TextBlock = { Inlines = { "The zip file could not be written completely." + Environment.NewLine + String.Join(Environment.NewLine, failed) } }, Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner, Button = MessageBoxButton.OK, Image = MessageBoxImage.Error, Result = MessageBoxResult.OK }.ShowDialog();
             }
             Mouse.OverrideCursor = null;
             return;

@@ -136,14 +136,14 @@ namespace Dchecker.Views
 			//	Confirm - end
 
 			System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
-			// Failures are swallowed; lastSelectedName is set only after a successful insert, so
+			// A failure is reported; lastSelectedName is set only after a successful insert, so
 			// the reselect below then falls back to the previous name.
 			try
 			{
 				vm.InsertNewData(protocol, locale, filename, fullOrSimp, reference, (CheckBoxReference.IsChecked==true), false);
 				this.lastSelectedName = filename;
 			}
-			catch (Exception) { }
+			catch (Exception) { new MessageBoxEx() { TextBlock = { Inlines = { "Failed to add this file." } }, Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner, Button = MessageBoxButton.OK, Image = MessageBoxImage.Hand, Result = MessageBoxResult.OK }.ShowDialog(); }
 
 			this.vm.ShowTable(true);
 			// Reselects by protocol, region, variant and name because the reload can change row
@@ -442,7 +442,8 @@ namespace Dchecker.Views
 						vm.InsertNewData(protocol, newRegion3, fileName, fullOrSimp, ident, true, true);
 					}
 				}
-				catch (Exception) { }
+				// The rows before the failing one stay replicated.
+				catch (Exception) { new MessageBoxEx() { TextBlock = { Inlines = { "Replication failed. Some of the selected data was not replicated." } }, Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner, Button = MessageBoxButton.OK, Image = MessageBoxImage.Hand, Result = MessageBoxResult.OK }.ShowDialog(); }
 
 				this.vm.ShowTable(true);
 			}
@@ -830,6 +831,9 @@ namespace Dchecker.Views
 			Mouse.OverrideCursor = Cursors.Wait;
 
 			var util = new Dchecker.Models.DataConvModel(new Dchecker.Models.SamplingInfo(""));
+			// Packages that failed or lack a file; the worker fills this, and it is shown once the
+			// worker ends.
+			var failed = new HashSet<string>();
 			new ProgressBarWindow("Zipping Files ...", () =>
 			{
 				List<List<string>> convList = new List<List<string>>() { selectedList, selectedListAuFull, selectedListAuSimp, selectedListApp, selectedListAppAuFull, selectedListAppAuSimp };
@@ -863,20 +867,22 @@ namespace Dchecker.Views
 							try
 							{
 								// A file that is missing or fails to copy is skipped; the package
-								// is still written without it.
+								// is still written without it, and a failed copy is reported.
 								if (System.IO.File.Exists(aFile)) System.IO.File.Copy(aFile, localeFolder + "\\" + convFileName);
 							}
-							catch (Exception) { }
+							catch (Exception) { failed.Add(targetFileList[i]); }
 						}
 						Dchecker.Models.FileIO.Compress(exPathTemp + "\\Storage", targetFileList[i], this, "Dchecker3_resources", rowName);
 					}
-					catch (Exception) { }
+					catch (Exception) { failed.Add(targetFileList[i]); }
 					finally
 					{
 						if (System.IO.Directory.Exists(exPathTemp)) System.IO.Directory.Delete(exPathTemp, true);
 					}
 				}
 			}) { Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner }.ShowDialog();
+			if (failed.Count > 0)
+				new MessageBoxEx() { TextBlock = { Inlines = { "The zip file could not be written completely." + System.Environment.NewLine + string.Join(System.Environment.NewLine, failed) } }, Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner, Button = MessageBoxButton.OK, Image = MessageBoxImage.Hand, Result = MessageBoxResult.OK }.ShowDialog();
 
 		FINALIZE:
 			Mouse.OverrideCursor = null;
