@@ -53,45 +53,40 @@ namespace Dchecker.CommModule
             _sampInfo.IndoorUnitModel = new List<string>();
             _sampInfo.IndoorUnitLoc = new List<string>();
             bool roll1 = false;
-            bool rollError = false;
             // The count is rebuilt from the address scan below instead of taken from the header
             // reply.
             _sampInfo.IndoorUnitNum = 0;
             // One sweep over the 15 addresses; a query that returns null (a receive failure or a
             // sampling timeout) ends it early.
-            if (!rollError)
+            for (int i = 0; i < 15; i++)
             {
-                for (int i = 0; i < 15; i++)
+                cmd = new byte[] { 0x03, 0x40, (byte)(0x40 + i) };
+                res = sendReceive(cmd);
+                if (res != null)
                 {
-                    cmd = new byte[] { 0x03, 0x40, (byte)(0x40 + i) };
-                    res = sendReceive(cmd);
-                    if (res != null)
+                    if (res[0] == 0x40 && res.Length >= 6)
                     {
-                        if (res[0] == 0x40 && res.Length >= 6)
+                        //室内機
+                        int tmpIndoorNum = (byte)res[2] - 3;
+                        _sampInfo.IndoorUnitNum += tmpIndoorNum;
+
+                        for (int j = 0; j < tmpIndoorNum; j++)
                         {
-                            //室内機
-                            int tmpIndoorNum = (byte)res[2] - 3;
-                            _sampInfo.IndoorUnitNum += tmpIndoorNum;
-
-                            for (int j = 0; j < tmpIndoorNum; j++)
-                            {
-                                _sampInfo.IndoorUnitAdr.Add(res[3 + j]);
-                                _sampInfo.IndoorUnitModel.Add("");
-                                _sampInfo.IndoorUnitLoc.Add("");
-                            }
-
-                            roll1 = true;
+                            _sampInfo.IndoorUnitAdr.Add(res[3 + j]);
+                            _sampInfo.IndoorUnitModel.Add("");
+                            _sampInfo.IndoorUnitLoc.Add("");
                         }
-                    }
-                    else
-                    {
-                        rollError = true;
-                        //受信タイムアウトなら即抜ける
-                        break;
+
+                        roll1 = true;
                     }
                 }
-                _sampInfo.IndoorUnitAdr.Sort();     //ソートしてみる
+                else
+                {
+                    //受信タイムアウトなら即抜ける
+                    break;
+                }
             }
+            _sampInfo.IndoorUnitAdr.Sort();     //ソートしてみる
             //見つからなかった時もアドレスと大きさちゃんと作っておく
             if (_sampInfo.IndoorUnitNum == 0)
             {
@@ -110,42 +105,37 @@ namespace Dchecker.CommModule
             _sampInfo.BoostUnitModel = new List<string>();
             _sampInfo.BoostUnitLoc = new List<string>();
             bool roll2 = false;
-            rollError = false;
             _sampInfo.BoostUnitNum = 0;
-            if (!rollError)
+            for (int i = 0; i < 15; i++)
             {
-                for (int i = 0; i < 15; i++)
+                // Boosters are queried at 0x60 to 0x6E, the same way as indoor units at 0x40
+                // to 0x4E.
+                cmd = new byte[] { 0x03, 0x40, (byte)(0x60 + i) };
+                res = sendReceive(cmd);
+                if (res != null)
                 {
-                    // Boosters are queried at 0x60 to 0x6E, the same way as indoor units at 0x40
-                    // to 0x4E.
-                    cmd = new byte[] { 0x03, 0x40, (byte)(0x60 + i) };
-                    res = sendReceive(cmd);
-                    if (res != null)
+                    if (res[0] == 0x40 && res.Length >= 6)
                     {
-                        if (res[0] == 0x40 && res.Length >= 6)
+                        //ブースター
+                        int tmpBoostNum = (byte)res[2] - 3;
+                        _sampInfo.BoostUnitNum += tmpBoostNum;
+                        for (int j = 0; j < tmpBoostNum; j++)
                         {
-                            //ブースター
-                            int tmpBoostNum = (byte)res[2] - 3;
-                            _sampInfo.BoostUnitNum += tmpBoostNum;
-                            for (int j = 0; j < tmpBoostNum; j++)
-                            {
-                                _sampInfo.BoostUnitAdr.Add(res[3 + j]);
-                                _sampInfo.BoostUnitModel.Add("");
-                                _sampInfo.BoostUnitLoc.Add("");
-                            }
-
-                            roll2 = true;
+                            _sampInfo.BoostUnitAdr.Add(res[3 + j]);
+                            _sampInfo.BoostUnitModel.Add("");
+                            _sampInfo.BoostUnitLoc.Add("");
                         }
-                    }
-                    else
-                    {
-                        rollError = true;
-                        //受信タイムアウトなら即抜ける
-                        break;
+
+                        roll2 = true;
                     }
                 }
-                _sampInfo.BoostUnitAdr.Sort();      //ソートしてみる
+                else
+                {
+                    //受信タイムアウトなら即抜ける
+                    break;
+                }
             }
+            _sampInfo.BoostUnitAdr.Sort();      //ソートしてみる
             //見つからなかった時もアドレスと大きさちゃんと作っておく
             if (_sampInfo.BoostUnitNum == 0)
             {
