@@ -132,7 +132,7 @@ namespace Dchecker.CommModule
                 string resultMsg = "NG";
                 // Reads up to a CR byte. A null result means no command came in, so only the
                 // sampling and logging part of this pass runs.
-                string cmdLine = _commUdpSvr.ReceiveString(0, (byte)0x0D, 1000, true);
+                string cmdLine = _commUdpSvr.ReceiveString(0, CommModelBase.DELIMITER, 1000, true);
                 if (cmdLine != null)
                 {
                     //改行コードを削る
@@ -342,7 +342,7 @@ namespace Dchecker.CommModule
             portNum = portNum.Replace("[BTSC]", "");
             
             // 50000 is the TCP port used when the address has no ":port" part.
-            int num = 50000;
+            int port = CommProtocolBase.RPI_PORT_NUMBER;
             string resultMsg = "NG";
 
             if (portNum.StartsWith("TCP"))
@@ -357,11 +357,11 @@ namespace Dchecker.CommModule
                     string[] sArrayAddress = _comPort.Split(new char[] { '/', ':' },StringSplitOptions.RemoveEmptyEntries);
 
                     if (portNum.Contains(":"))
-                        Int32.TryParse(sArrayAddress[2], out num);  
+                        Int32.TryParse(sArrayAddress[2], out port);  
 
                     //Ipv4/6に対応
                     TcpIpCommModel CommNet = new TcpIpCommModel();
-                    if (CommNet.Connect(sArrayAddress[1], num, 12000))
+                    if (CommNet.Connect(sArrayAddress[1], port, 12000))
                     {
                         resultMsg = "OK";
                         comm = CommNet;
@@ -372,7 +372,7 @@ namespace Dchecker.CommModule
                     resultMsg = "NG";
                 }
             }
-            else if (!Int32.TryParse(portNum, out num))
+            else if (!Int32.TryParse(portNum, out port))
             {
                 resultMsg = "NG";
             }
