@@ -36,14 +36,14 @@ namespace Dchecker.CommModule
                 // longer, the booster max and count at bytes 13–14.
                 if (res[0] == 0x40 && res.Length > 13)
                 {
-                    _sampInfo.IndoorUnitMax = (byte)res[11];
-                    _sampInfo.IndoorUnitNum = (byte)res[12];
+                    _sampInfo.IndoorUnitMax = res[11];
+                    _sampInfo.IndoorUnitNum = res[12];
                     ret = true;
                 }
                 if (res[0] == 0x40 && res.Length > 15)
                 {
-                    _sampInfo.BoostUnitMax = (byte)res[13];
-                    _sampInfo.BoostUnitNum = (byte)res[14];
+                    _sampInfo.BoostUnitMax = res[13];
+                    _sampInfo.BoostUnitNum = res[14];
                     ret = true;
                 }
             }
@@ -67,7 +67,7 @@ namespace Dchecker.CommModule
                     if (res[0] == 0x40 && res.Length >= 6)
                     {
                         //室内機
-                        int tmpIndoorNum = (byte)res[2] - 3;
+                        int tmpIndoorNum = res[2] - 3;
                         _sampInfo.IndoorUnitNum += tmpIndoorNum;
 
                         for (int j = 0; j < tmpIndoorNum; j++)
@@ -117,7 +117,7 @@ namespace Dchecker.CommModule
                     if (res[0] == 0x40 && res.Length >= 6)
                     {
                         //ブースター
-                        int tmpBoostNum = (byte)res[2] - 3;
+                        int tmpBoostNum = res[2] - 3;
                         _sampInfo.BoostUnitNum += tmpBoostNum;
                         for (int j = 0; j < tmpBoostNum; j++)
                         {

@@ -211,7 +211,7 @@ namespace Dchecker.CommModule {
         /// <returns>受信結果</returns>
         public byte[] ReceiveResponse( int len, object delm=null, int timeOut=0 ) {
             if ( _commBase != null ) {
-                return (byte[])_commBase.ReceiveBytes( len, delm, timeOut );
+                return _commBase.ReceiveBytes( len, delm, timeOut );
             }
             return null;
         }

@@ -112,7 +112,7 @@ namespace Dchecker.CommModule {
             if ( noBcc == false ) {
                 // Byte 0 is the length covered by the checksum; the check byte goes at that index,
                 // growing the array by one.
-                int len = (int)(sendData[0]);
+                int len = sendData[0];
                 calcBcc( ref sendData, len, true );     // 先頭バイトの長さ分の合計をビット反転したものをチェックサムとして付加
             }
             // Every failed try, including a bad checksum, waits RecvRetryInterval before

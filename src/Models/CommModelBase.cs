@@ -326,7 +326,7 @@ namespace Dchecker.Models
                 else {
                     len = hexVal.Length - i;
                 }
-                AppendCommLog(direction, hexVal.Substring(i, len) + "- " + asciiVal.Substring(Convert.ToInt32(i / 3), Convert.ToInt32(len / 3)));
+                AppendCommLog(direction, hexVal.Substring(i, len) + "- " + asciiVal.Substring(i / 3, len / 3));
             }
         }
 
