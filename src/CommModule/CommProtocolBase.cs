@@ -398,7 +398,7 @@ namespace Dchecker.CommModule {
                             }
 
                             // 室内機ユニットアドレスが複数あるとき
-                            if ( sc.CommandKind == 3 ) {
+                            if ( sc.CommandKind == CommandKind.TypeC ) {
                                 // Kind 3 loops over every address before it tries a continuation
                                 // command.
                                 if ( isIndoorAdrCommand( sc ) && (adrIn.Count > 0) ) continue;
@@ -410,7 +410,7 @@ namespace Dchecker.CommModule {
                                 makeNextCommand( ref sc.Command );
 
                                 // 室内機ユニットアドレスを戻す
-                                if ( sc.CommandKind == 3 ) {
+                                if ( sc.CommandKind == CommandKind.TypeC ) {
                                     // After a continuation step, kind 3 starts again from the
                                     // first unit address for the new command.
                                     adrIn = new Queue( indoorAddr );
@@ -453,7 +453,7 @@ namespace Dchecker.CommModule {
         protected virtual bool isContinuousResponse( SamplingCommand sc, byte[] rsp ) {
             // Kind 1 commands are the only ones that continue here by default; subclasses override
             // this.
-            if ( sc.CommandKind == 1 ) return true;
+            if ( sc.CommandKind == CommandKind.TypeA ) return true;
             return false;
         }
 
