@@ -183,7 +183,6 @@ namespace Dchecker.CommModule
 
         override protected bool isContinuousResponse(SamplingCommand sc, byte[] rsp)
         {
-            byte rspCmd = rsp[1];
 
 
             if (sc.CommandKind == CommandKind.TypeA || sc.CommandKind == CommandKind.TypeC)

@@ -282,14 +282,13 @@ namespace Dchecker.CommModule
         /// <param name="fileName">ファイル名</param>
         public void WriteXml(String fileName) {
             try {
-                CommProtocolConfigBase c = this;
                 System.Type[] types = { typeof(CommProtocolConfigA), typeof(CommProtocolConfigM), 
                                         typeof(CommProtocolConfigS), typeof(CommProtocolConfigI) };
                 XmlSerializer serializer = new XmlSerializer(typeof(CommProtocolConfigBase), types);
                 // FileMode.Create truncates any existing file; write errors only go to debug
                 // output, so the caller cannot tell the save failed.
                 using (System.IO.FileStream fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Create)) {
-                    serializer.Serialize(fileStream, c);
+                    serializer.Serialize(fileStream, this);
                 }
             }
             catch (Exception e) {

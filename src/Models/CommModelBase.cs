@@ -268,8 +268,7 @@ namespace Dchecker.Models
                     response[2] = (byte)(blkLen/256);
                     response[3] = (byte)(blkLen&255);
 
-                    byte[] ackPacket = response;
-                    SendBytes(ackPacket, ackPacket.Length, false);
+                    SendBytes(response, response.Length, false);
 
                     foreach (byte b in buf) {
                         st.WriteByte(b);
