@@ -303,7 +303,7 @@ namespace Dchecker.CommModule {
             if ( PortOpen( _portName, CommTimers.TcpConnectTimeout, false ) ) {
                 // One overall deadline covers the whole enumeration; once it passes, each
                 // remaining command is skipped.
-                DateTime azusa = DateTime.Now.AddMilliseconds( CommTimers.TryDetectTimeout );
+                DateTime deadline = DateTime.Now.AddMilliseconds( CommTimers.TryDetectTimeout );
                 // Holds the high nibble of command byte 2 for kind 4 and 5 commands that got
                 // answered; later commands with the same nibble are skipped.
                 List <byte> bcastListen = new List<byte>(); // @の場合ブロードキャストしないユニット管理
@@ -348,7 +348,7 @@ namespace Dchecker.CommModule {
                         adrB = new Queue( boostAddr );
                         bool skipToNextComm = false;
                         while ( true ) {   // 次が無くなるまで
-                            if ( DateTime.Now >= azusa ) {
+                            if ( DateTime.Now >= deadline ) {
                                 skipToNextComm = true;
                                 break;
                             }
@@ -530,7 +530,7 @@ namespace Dchecker.CommModule {
 
                     // The cycle is stamped with its planned start, not the actual time, so logged
                     // timestamps stay on the grid.
-                    DateTime azusa = _sampLimitTime; // 送受信完了目安時間を定義
+                    DateTime cycleStart = _sampLimitTime; // 送受信完了目安時間を定義
                     // Each deadline is the previous one plus the interval, so drift does not build
                     // up; an overrun cycle makes the next sleep end at once.
                     _sampLimitTime = _sampLimitTime.AddMilliseconds( CommTimers.AirconSamplingInterval ); // 次のサンプリング開始時間を設定
@@ -543,7 +543,7 @@ namespace Dchecker.CommModule {
                     // previous values.
                     if ( result == null && prev_result != null) result = prev_result;
                     prev_result = result;
-                    sd = new SamplingData( FileIO.SafeDateTimeToTimeStampString( azusa), result );
+                    sd = new SamplingData( FileIO.SafeDateTimeToTimeStampString( cycleStart), result );
                     _dataQueue.Enqueue( sd );
 
                     sw.Stop();
