@@ -497,10 +497,10 @@ namespace Dchecker.CommModule
 
         private void loadSampInfo()
         {
-            SamplingInfo tmpSampInfo = FileIO.GetInstance().ReadSampInfo(_basePath);
-            if (tmpSampInfo != null)
+            SamplingInfo loadedSampInfo = FileIO.GetInstance().ReadSampInfo(_basePath);
+            if (loadedSampInfo != null)
             {
-                _workingSampInfo = tmpSampInfo;
+                _workingSampInfo = loadedSampInfo;
             }
         }
 

@@ -232,8 +232,8 @@ namespace Dchecker.Models
                     if (buf == null) {
                         break;
                     }
-                    int nRetVal = buf[0] * 256 + buf[1];
-                    if (nRetVal == 0) {
+                    int recvBlkno = buf[0] * 256 + buf[1];
+                    if (recvBlkno == 0) {
                         buf = ReceiveBytes(0, DELIMITER, timeOut, false);
                         try
                         {
@@ -248,7 +248,7 @@ namespace Dchecker.Models
                             break;
                         }
                     }
-                    else if (nRetVal != blkno) {
+                    else if (recvBlkno != blkno) {
                         break;
                     }
 

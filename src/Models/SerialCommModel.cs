@@ -59,9 +59,9 @@ namespace Dchecker.Models
         setTitle(pn, br, db, pa, sb);
 
         // オープンになるまで待つ
-        DateTime now_time = DateTime.Now.AddMilliseconds(waitOpen);
+        DateTime limitTime = DateTime.Now.AddMilliseconds(waitOpen);
 
-        while (DateTime.Now <= now_time)
+        while (DateTime.Now <= limitTime)
         {
           if (_serPort.IsOpen)
           {
