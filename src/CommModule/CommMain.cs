@@ -624,15 +624,15 @@ namespace Dchecker.CommModule
 
                 string tmpSearchKey = new string('?', "yyyyMMddHHmmss".Length) + "_";
                 string[] fileList = Directory.GetFiles(dir, tmpSearchKey + "SamplingData.dat");
-                foreach (string filePaths in fileList)
+                foreach (string filePath in fileList)
                 {
                     //見つけた！
-                    string foundFile = Path.GetFileName(filePaths);
+                    string foundFile = Path.GetFileName(filePath);
 
                     // Returns the first listed file whose timestamp is at or after the key.
                     if (foundFile.Substring(0, "yyyyMMddHHmmss".Length).CompareTo(searchKey) >= 0)
                     {
-                        return FileIO.GetInstance().ReadSampData(_workingSampInfo, "", Path.GetDirectoryName(filePaths) + "\\" + foundFile).Clone();
+                        return FileIO.GetInstance().ReadSampData(_workingSampInfo, "", Path.GetDirectoryName(filePath) + "\\" + foundFile).Clone();
                     }
                 }
 
