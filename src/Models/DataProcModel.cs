@@ -363,7 +363,7 @@ namespace Dchecker.Models
             cliPort.SendString(cmd + "," + portNum + "\r");
             // Waits up to 15 s for a reply terminated by CR (13); a reply "ComPort,OK\r" yields
             // "OK".
-            string resp = cliPort.ReceiveString(0, (Object)(byte)13, 15000);
+            string resp = cliPort.ReceiveString(0, CommModelBase.DELIMITER, 15000);
             if (resp != null && resp.StartsWith(cmd))
             {
                 return resp.Split(',')[1].TrimEnd('\r');
@@ -377,7 +377,7 @@ namespace Dchecker.Models
             string cmd = "Detect";
             cliPort.SendString(cmd + "," + detSeq + "\r");
             // Detection may take up to 90 s; no or unexpected reply yields "?".
-            string resp = cliPort.ReceiveString(0, (Object)(byte)13, 90000);
+            string resp = cliPort.ReceiveString(0, CommModelBase.DELIMITER, 90000);
             if (resp != null && resp.StartsWith(cmd))
             {
                 return resp.Split(',')[1].TrimEnd('\r');
@@ -451,7 +451,7 @@ namespace Dchecker.Models
             cliPort.SendString(cmd + "\r");
             // Returns the raw reply (or null) when it does not start with the command, so callers
             // compare the result with "OK".
-            string resp = cliPort.ReceiveString(0, (Object)(byte)13, 3000);
+            string resp = cliPort.ReceiveString(0, CommModelBase.DELIMITER, 3000);
             if (resp != null && resp.StartsWith(cmd))
             {
                 resp = resp.Split(',')[1].TrimEnd('\r');
@@ -508,7 +508,7 @@ namespace Dchecker.Models
         {
             string cmd = "SampStop";
             cliPort.SendString(cmd + "\r");
-            string resp = cliPort.ReceiveString(0, (Object)(byte)13, 2000);
+            string resp = cliPort.ReceiveString(0, CommModelBase.DELIMITER, 2000);
             if (resp != null && resp.StartsWith(cmd))
             {
                 resp = resp.Split(',')[1].TrimEnd('\r');
@@ -548,7 +548,7 @@ namespace Dchecker.Models
         {
             string cmd = "LogStart";
             cliPort.SendString(cmd + "," + interval.ToString() + "," + period.ToString() + "\r");
-            string resp = cliPort.ReceiveString(0, (Object)(byte)13, 3000);
+            string resp = cliPort.ReceiveString(0, CommModelBase.DELIMITER, 3000);
             if (resp != null && resp.StartsWith(cmd))
             {
                 return resp.Split(',')[1].TrimEnd('\r');
@@ -574,7 +574,7 @@ namespace Dchecker.Models
         {
             string cmd = "LogStop";
             cliPort.SendString(cmd + "\r");
-            string resp = cliPort.ReceiveString(0, (Object)(byte)13, 2000);
+            string resp = cliPort.ReceiveString(0, CommModelBase.DELIMITER, 2000);
             if (resp != null && resp.StartsWith(cmd))
             {
                 return resp.Split(',')[1].TrimEnd('\r');
@@ -600,7 +600,7 @@ namespace Dchecker.Models
             bool ret = false;
             string cmd = "LogStatus";
             cliPort.SendString(cmd + "\r");
-            string resp = cliPort.ReceiveString(0, (Object)(byte)13, 2000);
+            string resp = cliPort.ReceiveString(0, CommModelBase.DELIMITER, 2000);
             if (resp != null && resp.StartsWith(cmd))
             {
                 // LogStatus,1,yyyymmddhhmmss
