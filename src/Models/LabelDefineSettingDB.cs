@@ -56,10 +56,10 @@ namespace Dchecker.Models
                 /* Primary key */
                 table.Columns.Add(new SQLiteColumn("Region", ColType.Text, true, false, true, ""));
                 /* Columns*/
-                LabelDefineNamesDB data = new LabelDefineNamesDB();
+                LabelDefineNamesDB namesDB = new LabelDefineNamesDB();
                 // The locale columns come from LabelDefineNamesDB.LocKeys, so both tables always
                 // have the same locale column set.
-                foreach (string locKey in data.LocKeys)
+                foreach (string locKey in namesDB.LocKeys)
                 {
                     // Each locale column defaults to 0, so any locale not listed for a region in
                     // Initialize reads as 0.
@@ -162,7 +162,7 @@ namespace Dchecker.Models
                     params_.Add(key, data[key]);
             }
             columnsList.Add(params_);
-            Update("SettingTable", whereList, columnsList);
+            Update(TABLENAME1, whereList, columnsList);
         }
     }
 }
