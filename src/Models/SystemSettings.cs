@@ -38,7 +38,7 @@ namespace Dchecker.Models
 
        public SystemSettings() {
            ComPort = "1";
-           TemperatureUnit = 0;
+           TemperatureUnit = C_OR_F.C;
            PressureUnit = 0;
            SamplingRate = 10; //s
            SamplingTime = 300; // sample time = sampling count * samping rate
