@@ -588,7 +588,7 @@ namespace Dchecker.Models
             return;
         }
 
-        public LabelDefine[] LoadLabelDefine(string fileName, string locStr, SamplingInfo ss = null)
+        public LabelDefine[] LoadLabelDefine(string fileName, string locStr, SamplingInfo si = null)
         {
             if (String.IsNullOrEmpty(fileName))
             {
@@ -633,9 +633,9 @@ namespace Dchecker.Models
                 }
             }
 
-            if (ss != null)
+            if (si != null)
             {
-                ldArr = setupLoopDefines(ldArr, ss);
+                ldArr = setupLoopDefines(ldArr, si);
             }
 
             return ldArr;
@@ -646,7 +646,7 @@ namespace Dchecker.Models
         /// address and then every boost address, with $NUM replaced by that address. Non-template
         /// defines are kept only until the first template appears.
         /// </summary>
-        private LabelDefine[] setupLoopDefines(LabelDefine[] ldArr, SamplingInfo ss)
+        private LabelDefine[] setupLoopDefines(LabelDefine[] ldArr, SamplingInfo si)
         {
             List<LabelDefine> lds = new List<LabelDefine>();
 
@@ -673,8 +673,8 @@ namespace Dchecker.Models
             }
 
             List<byte> adrlist = new List<byte>();
-            adrlist.AddRange(ss.IndoorUnitAdr);
-            adrlist.AddRange(ss.BoostUnitAdr);
+            adrlist.AddRange(si.IndoorUnitAdr);
+            adrlist.AddRange(si.BoostUnitAdr);
             foreach (byte id in adrlist)
             {
                 foreach (LabelDefine def in loops)
