@@ -772,14 +772,14 @@ namespace Dchecker.Models
             if (printfFormat.StartsWith("%"))
             {
                 char[] seps = new char[] { 's', 'd', 'f' };
-                string[] tmp = printfFormat.Split(seps, 2);
+                string[] specAndUnit = printfFormat.Split(seps, 2);
                 // The first 's', 'd' or 'f' is the conversion; the unit text after it is no part
                 // of the spec.
-                char conv = (tmp.Length > 1) ? printfFormat[tmp[0].Length] : ' ';
+                char conv = (specAndUnit.Length > 1) ? printfFormat[specAndUnit[0].Length] : ' ';
 
                 // Keeps only digits and dots, then splits on the dot. For example, "%05.2f" gives
                 // the parts "05" and "2".
-                string[] pf = System.Text.RegularExpressions.Regex.Replace(tmp[0], @"[^0-9.]", "").Split('.');
+                string[] pf = System.Text.RegularExpressions.Regex.Replace(specAndUnit[0], @"[^0-9.]", "").Split('.');
                 if (conv == 's')
                 {
                     if(String.IsNullOrEmpty(pf[0]))
@@ -821,9 +821,9 @@ namespace Dchecker.Models
                     }
                 }
 
-                if(tmp.Length > 1)
+                if(specAndUnit.Length > 1)
                 {
-                    orgUnitStr = tmp[1];
+                    orgUnitStr = specAndUnit[1];
                 }
             }
             return strFormat;
