@@ -216,7 +216,7 @@ namespace Dchecker.Models
             List<LabelDefine> list = new List<LabelDefine>();
             foreach (DataRow row in dataTable.Rows)
             {
-                LabelDefine d = new LabelDefine("") { };
+                LabelDefine d = new LabelDefine("");
                 // Numeric columns are created as Decimal, so values are read through
                 // Convert.ToDecimal and then truncated to int, e.g. 3.0 becomes 3.
                 d.Index = (int)Convert.ToDecimal(row["Index_"]);
