@@ -1,6 +1,5 @@
-// The thresholds of the 37 diagnosis logics are not in the source: nothing in the code says which
-// value of a label passes or fails its logic. Only what the code tells is judged here: a label
-// whose value is missing ("---" or empty) fails, any value present passes.
+// No thresholds of the 37 diagnosis logics are kept here: a label whose value is missing ("---" or
+// empty) fails, any value present passes.
 using System;
 using System.Collections.Generic;
 using Dchecker.Properties;

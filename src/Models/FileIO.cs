@@ -464,8 +464,7 @@ namespace Dchecker.Models
         }
 
         /// <summary>
-        /// The folder format of the earlier program's data (what customer.txt holds and how its
-        /// recordings are stored) is not in this source, so such a folder can't be read: null.
+        /// A folder of the earlier program's data (its customer.txt and recordings) is not read: null.
         /// </summary>
         public bool? ImportOldDcheckerData(string path, object owner, string encoding, bool overwrite)
         {
