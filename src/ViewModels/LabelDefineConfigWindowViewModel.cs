@@ -134,15 +134,15 @@ namespace Dchecker.ViewModels
             for (var i = 0; i < ldtb.Rows.Count; i++)
             {
                 DataRow sourceRow = ldtb.Rows[i];
-                string _protocol = sourceRow.ItemArray[0].ToString();
-                string locale = sourceRow.ItemArray[1].ToString();
-                string destination = sourceRow.ItemArray[2].ToString();
-                string outputName = sourceRow.ItemArray[3].ToString();
-                string ident = sourceRow.ItemArray[4].ToString();
+                string id = sourceRow.ItemArray[0].ToString();
+                string protocol = sourceRow.ItemArray[1].ToString();
+                string fullOrSimple = sourceRow.ItemArray[2].ToString();
+                string fileName = sourceRow.ItemArray[3].ToString();
+                string region = sourceRow.ItemArray[4].ToString();
                 // The key order must match the PrimaryKey order: _Protocol, _Locale,
                 // _LabelDefineName, _FullOrSimple. A row already in the table is skipped, so
                 // reloading without forceReload keeps the edits already made.
-                string[] searchKey = { locale, ident.Substring(0, 2), outputName, destination };
+                string[] searchKey = { protocol, region.Substring(0, 2), fileName, fullOrSimple };
                 if (!dt.Rows.Contains(searchKey))
                 {
                     DataRow newRow = dt.NewRow();
@@ -150,33 +150,33 @@ namespace Dchecker.ViewModels
                     // The number is padded to width 4 so that text sorting follows numeric order.
                     // For example, 7 becomes "   7" and sorts before "  12".
                     newRow[_Sequence] = (++auto).ToString().PadLeft(4);
-                    newRow[_Ident] = _protocol;
-                    newRow[_Protocol] = locale;
-                    // This throws when ident has fewer than two characters.
-                    newRow[_Locale] = ident.Substring(0, 2);
-                    newRow[_FullOrSimple] = destination;
-                    newRow[_LabelDefineName] = outputName;
-                    newRow[_PreviousName] = outputName;
-                    if (ldstbd.ContainsKey(ident))
+                    newRow[_Ident] = id;
+                    newRow[_Protocol] = protocol;
+                    // This throws when region has fewer than two characters.
+                    newRow[_Locale] = region.Substring(0, 2);
+                    newRow[_FullOrSimple] = fullOrSimple;
+                    newRow[_LabelDefineName] = fileName;
+                    newRow[_PreviousName] = fileName;
+                    if (ldstbd.ContainsKey(region))
                     {
                         // Each language cell has three states. It is "True" when the label row's
-                        // own column is 1. Otherwise it is "False" when this ident's setting is 1,
+                        // own column is 1. Otherwise it is "False" when this region's setting is 1,
                         // and "null" when it is not. Source columns 6 to 19 pair with setting
                         // indexes 0 to 13, in grid column order.
-                        newRow[_En] = ((Decimal)sourceRow[6]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[0] == 1) ? false.ToString() : "null";
-                        newRow[_EnShort] = ((Decimal)sourceRow[7]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[1] == 1) ? false.ToString() : "null";
-                        newRow[_De] = ((Decimal)sourceRow[8]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[2] == 1) ? false.ToString() : "null";
-                        newRow[_Fr] = ((Decimal)sourceRow[9]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[3] == 1) ? false.ToString() : "null";
-                        newRow[_Es] = ((Decimal)sourceRow[10]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[4] == 1) ? false.ToString() : "null";
-                        newRow[_It] = ((Decimal)sourceRow[11]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[5] == 1) ? false.ToString() : "null";
-                        newRow[_AuFull] = ((Decimal)sourceRow[12]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[6] == 1) ? false.ToString() : "null";
-                        newRow[_AuFullShort] = ((Decimal)sourceRow[13]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[7] == 1) ? false.ToString() : "null";
-                        newRow[_AuSimp] = ((Decimal)sourceRow[14]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[8] == 1) ? false.ToString() : "null";
-                        newRow[_AuSimpShort] = ((Decimal)sourceRow[15]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[9] == 1) ? false.ToString() : "null";
-                        newRow[_Jp] = ((Decimal)sourceRow[16]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[10] == 1) ? false.ToString() : "null";
-                        newRow[_JpShort] = ((Decimal)sourceRow[17]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[11] == 1) ? false.ToString() : "null";
-                        newRow[_Zh] = ((Decimal)sourceRow[18]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[12] == 1) ? false.ToString() : "null";
-                        newRow[_ZhShort] = ((Decimal)sourceRow[19]) == Decimal.One ? true.ToString() : ((ldstbd[ident])[13] == 1) ? false.ToString() : "null";
+                        newRow[_En] = ((Decimal)sourceRow[6]) == Decimal.One ? true.ToString() : ((ldstbd[region])[0] == 1) ? false.ToString() : "null";
+                        newRow[_EnShort] = ((Decimal)sourceRow[7]) == Decimal.One ? true.ToString() : ((ldstbd[region])[1] == 1) ? false.ToString() : "null";
+                        newRow[_De] = ((Decimal)sourceRow[8]) == Decimal.One ? true.ToString() : ((ldstbd[region])[2] == 1) ? false.ToString() : "null";
+                        newRow[_Fr] = ((Decimal)sourceRow[9]) == Decimal.One ? true.ToString() : ((ldstbd[region])[3] == 1) ? false.ToString() : "null";
+                        newRow[_Es] = ((Decimal)sourceRow[10]) == Decimal.One ? true.ToString() : ((ldstbd[region])[4] == 1) ? false.ToString() : "null";
+                        newRow[_It] = ((Decimal)sourceRow[11]) == Decimal.One ? true.ToString() : ((ldstbd[region])[5] == 1) ? false.ToString() : "null";
+                        newRow[_AuFull] = ((Decimal)sourceRow[12]) == Decimal.One ? true.ToString() : ((ldstbd[region])[6] == 1) ? false.ToString() : "null";
+                        newRow[_AuFullShort] = ((Decimal)sourceRow[13]) == Decimal.One ? true.ToString() : ((ldstbd[region])[7] == 1) ? false.ToString() : "null";
+                        newRow[_AuSimp] = ((Decimal)sourceRow[14]) == Decimal.One ? true.ToString() : ((ldstbd[region])[8] == 1) ? false.ToString() : "null";
+                        newRow[_AuSimpShort] = ((Decimal)sourceRow[15]) == Decimal.One ? true.ToString() : ((ldstbd[region])[9] == 1) ? false.ToString() : "null";
+                        newRow[_Jp] = ((Decimal)sourceRow[16]) == Decimal.One ? true.ToString() : ((ldstbd[region])[10] == 1) ? false.ToString() : "null";
+                        newRow[_JpShort] = ((Decimal)sourceRow[17]) == Decimal.One ? true.ToString() : ((ldstbd[region])[11] == 1) ? false.ToString() : "null";
+                        newRow[_Zh] = ((Decimal)sourceRow[18]) == Decimal.One ? true.ToString() : ((ldstbd[region])[12] == 1) ? false.ToString() : "null";
+                        newRow[_ZhShort] = ((Decimal)sourceRow[19]) == Decimal.One ? true.ToString() : ((ldstbd[region])[13] == 1) ? false.ToString() : "null";
                     }
                     else
                     {
