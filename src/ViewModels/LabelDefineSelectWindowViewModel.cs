@@ -419,10 +419,9 @@ namespace Dchecker.ViewModels
         /// </summary>
         public void InsertNewData(string protocol, string locale, string filename, string fullOrSimple, string labelDefId, bool inherit, bool regionCange = false)
         {
-            var conv_locale = locale;
             // The locale is converted to the database region form before the lookup, because
             // records are stored by region.
-            var locale_ident = FileIO.GetLocaleIdentFromLocString(conv_locale, fullOrSimple);
+            var locale_ident = FileIO.GetLocaleIdentFromLocString(locale, fullOrSimple);
             var region = FileIO.GetRegionFromLocaleIdent(locale_ident, false);
             LabelDefineNamesDB labelDefineNameDB = new LabelDefineNamesDB();
             var deletedata = labelDefineNameDB.SelectByProtocol(protocol, region, filename, fullOrSimple);
@@ -666,7 +665,7 @@ namespace Dchecker.ViewModels
         public void GenerateLddFiles(List<string> idList, List<string> fileList)
         {
             var labelDefineNameDB = new LabelDefineNamesDB();
-            var deletedata = labelDefineNameDB.SelectAll();
+            var records = labelDefineNameDB.SelectAll();
             var dstLabelNamesTable = new LabelNamesDB();
             Dictionary<string, Dictionary<int, String>> labelName = new Dictionary<string, Dictionary<int, String>>();
             for (int i = 0; i < labelDefineNameDB.LocKeys.Length; i++)
@@ -688,7 +687,7 @@ namespace Dchecker.ViewModels
 
             var labelDefine = new LabelDefineDB();
             DataConvModel dataConvModel = new DataConvModel(new SamplingInfo(""));
-            foreach (DataRow record in deletedata.Rows)
+            foreach (DataRow record in records.Rows)
             {
                 string ident = record["ID"].ToString();
                 if (idList.Contains(ident))
@@ -920,7 +919,7 @@ namespace Dchecker.ViewModels
                 string filename = filerow[filerow.Table.Columns[_LabelDefineName]].ToString();
                 string fullOrSimple = filerow[filerow.Table.Columns[_FullOrSimple]].ToString();
                 string locale = FileIO.GetRegionFromLocaleIdent(FileIO.GetLocaleIdentFromLocString(filerow[filerow.Table.Columns[_Locale]].ToString(), fullOrSimple), false);
-                string fileName = filerow[filerow.Table.Columns[_FilePath]].ToString();
+                string filePath = filerow[filerow.Table.Columns[_FilePath]].ToString();
 
                 var ident = db.GetIdent(protocol, locale, filename, fullOrSimple);
                 // The prompt is shown at most once. Cancel stops the import, but records written
@@ -942,9 +941,9 @@ namespace Dchecker.ViewModels
                     skipConflictError = true;
                 }
 
-                if (File.Exists(fileName))
+                if (File.Exists(filePath))
                 {
-                    LabelDefine[] ldd = DataConvModel.DeserializeLabelDefine(fileName);
+                    LabelDefine[] ldd = DataConvModel.DeserializeLabelDefine(filePath);
                     if (ldd != null && ldd.Length != 0)
                     {
                         List<LabelDefine> ldlist = new List<LabelDefine>(ldd);
@@ -963,14 +962,14 @@ namespace Dchecker.ViewModels
 
                         filerow[filerow.Table.Columns[_Ident]] = ident;
                         filerow[filerow.Table.Columns[_Locale]] = locale;
-                        var arr = new List<String>();
+                        var rowValues = new List<String>();
                         // Every column is a string column, so the ident assigned at line 831 is
                         // already stored as text here.
                         foreach (string s in filerow.ItemArray)
                         {
-                            arr.Add(s);
+                            rowValues.Add(s);
                         }
-                        labelDefineNameData.Add(arr);
+                        labelDefineNameData.Add(rowValues);
 
                         Dictionary<string, int> localeData = new Dictionary<string, int> { };
                         for (int i = 0; i < db.LocKeys.Length; i++)
