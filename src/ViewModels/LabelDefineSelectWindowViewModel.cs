@@ -273,7 +273,7 @@ namespace Dchecker.ViewModels
                 string _filePath = @"&:\" + dr["ID"].ToString() + @"\" + dr["LastUpdate"].ToString() + @"\" + auType + (!String.IsNullOrEmpty(auType) ? @"\" : "");
                 _filePath += dr["Protocol"].ToString() + @"\" + dr["Region"].ToString() + @"\" + dr["FileName"].ToString() + ".txt";
                 fileList.Add(_filePath);
-                // localeRows stays index-aligned with fileList. Line 310 relies on this to match
+                // localeRows stays index-aligned with fileList. The row loop below relies on this to match
                 // the flags to the path.
                 localeRows.Add(dr);
             }
@@ -282,7 +282,7 @@ namespace Dchecker.ViewModels
             for (int i = 0; i < fileList.Count; i++)
             {
                 string firstLine = null;
-                // Pseudo paths are not files. Their first line is built from the path at line 285
+                // Pseudo paths are not files. Their first line is built from the path further down
                 // instead.
                 if (!fileList[i].StartsWith("&"))
                 {
@@ -715,7 +715,7 @@ namespace Dchecker.ViewModels
                                 ldd_Org[i] = wk;
                             }
                             // Only the serialized .ldd output goes through EmbeddingIndoorAdr. The
-                            // .txt output at line 649 uses the unembedded clones.
+                            // .txt output below uses the unembedded clones.
                             ldd_Org = dataConvModel.EmbeddingIndoorAdr(ldd_Org);
                             int index = idList.IndexOf(ident);
                             string ldd_Filname = Path.GetFileNameWithoutExtension(fileList[index]) + ".ldd";
@@ -956,14 +956,14 @@ namespace Dchecker.ViewModels
                                 x.IndoorUnitAdr = -1;
                         }
 
-                        // New records are keyed under -1 until their real ident is known. Line 866
+                        // New records are keyed under -1 until their real ident is known. The code below
                         // then rewrites the entries' Index.
                         dSourceData.Add(Convert.ToDecimal(ident), ldlist);
 
                         filerow[filerow.Table.Columns[_Ident]] = ident;
                         filerow[filerow.Table.Columns[_Locale]] = locale;
                         var rowValues = new List<String>();
-                        // Every column is a string column, so the ident assigned at line 831 is
+                        // Every column is a string column, so the ident assigned above is
                         // already stored as text here.
                         foreach (string s in filerow.ItemArray)
                         {
