@@ -572,14 +572,14 @@ namespace Dchecker.ViewModels
             }
         }
 
-        private bool _dnEnabled;
+        private bool _deEnabled;
         public bool DeEnabled
         {
-            get { return _dnEnabled; }
+            get { return _deEnabled; }
             set
             {
-                if (_dnEnabled == value) return;
-                _dnEnabled = value;
+                if (_deEnabled == value) return;
+                _deEnabled = value;
                 RaisePropertyChanged("DeEnabled");
             }
         }
@@ -1337,7 +1337,7 @@ namespace Dchecker.ViewModels
                 var ldDB = new LabelDefineDB();
                 ldDB.UpdateData(WorkingIdent, ldList);
                 var defineNamesDB = new LabelDefineNamesDB();
-                defineNamesDB.Update(WorkingIdent, (string)null, (string)null, (string)null, dataId.Substring(1));
+                defineNamesDB.Update(WorkingIdent, null, null, null, dataId.Substring(1));
             }
             else
             {
@@ -1371,7 +1371,7 @@ namespace Dchecker.ViewModels
             // Returns the Index of the last line that failed a check, 1 when #FOR and #END do not
             // balance, or 0 when everything passes. Each message goes into _popupItems with the
             // line Index as value, or an empty value for table-wide problems.
-            List<string> dateIdListA = new List<string>
+            List<string> dataIdListA = new List<string>
             {
                 "0x00", "0x10", "0x11",
                 "0x2*",
@@ -1427,7 +1427,7 @@ namespace Dchecker.ViewModels
                     // Only the protocols "@", "I", "M" and "S" have a DataId whitelist; any other
                     // protocol skips this test. "0x2*" and "0x3*" are literal entries matched
                     // exactly, not patterns.
-                    if ((WorkingProtocol == "@" && !dateIdListA.Contains(ld.DataId)) ||
+                    if ((WorkingProtocol == "@" && !dataIdListA.Contains(ld.DataId)) ||
                         (WorkingProtocol == "I" && !dataIdListI.Contains(ld.DataId)) ||
                         (WorkingProtocol == "M" && !dataIdListM.Contains(ld.DataId)) ||
                         (WorkingProtocol == "S" && !dataIdListS.Contains(ld.DataId)))
@@ -1608,10 +1608,10 @@ namespace Dchecker.ViewModels
                         // Only the first two comma fields are used, as value and comment. Lines
                         // with fewer fields are dropped, and a comma inside the comment cuts it
                         // short.
-                        string[] strings = sr.ReadLine().Split(',');
-                        if (strings.Length >= 2)
+                        string[] fields = sr.ReadLine().Split(',');
+                        if (fields.Length >= 2)
                         {
-                            list.Add(new PopupItem(strings[0], strings[1]));
+                            list.Add(new PopupItem(fields[0], fields[1]));
                         }
                     }
                 }
