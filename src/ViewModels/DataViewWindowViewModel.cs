@@ -156,8 +156,7 @@ namespace Dchecker.ViewModels
                 gs = dataProc.WorkingGraphSetting.Clone();
             }
             GraphTimeRangeConverter gtr = new GraphTimeRangeConverter();
-            int gtrIndex = (int)gtr.Convert(gs.XAxisRange, null, null, null);
-            GraphTimeRangeIndex = gtrIndex;
+            GraphTimeRangeIndex = (int)gtr.Convert(gs.XAxisRange, null, null, null);
             // Minimum and maximum must differ for each axis. When they do not, the maximum becomes
             // minimum + 100: a saved 50..50 is shown as 50..150.
             if (gs.YAxisMinVal[0] >= gs.YAxisMaxVal[0]) {
@@ -357,8 +356,7 @@ namespace Dchecker.ViewModels
                         if (false == SamplingTimeListAll.Contains(ts)) {
                             SamplingTimeListAll.Add(ts);
                         }
-                        string str = ts;
-                        str = FileIO.DateTimeFormatter(str);
+                        string str = FileIO.DateTimeFormatter(ts);
                         // Online the selection list holds only the newest formatted timestamp.
                         // Offline every new one is appended.
                         if (PMode.ONLINE == ProcMode) {
@@ -1929,14 +1927,14 @@ namespace Dchecker.ViewModels
                 return false;
             }
             int ldcnt = dataProc.WorkingLabelDefines.Length;
-            List<string> ldlist = new List<string>(SamplingDataList.Keys);
+            List<string> timestamps = new List<string>(SamplingDataList.Keys);
             // Swaps the bounds so that cursor B may lie before A.
             if(s.CompareTo(e) > 0) {
                 string tmp = s;
                 s = e;
                 e = tmp;
             }
-            foreach (string tstamp in ldlist) {
+            foreach (string tstamp in timestamps) {
                 if (s.CompareTo(tstamp) <= 0 && e.CompareTo(tstamp) >= 0) {
                     DataRow dr = dt.NewRow();
                     //
@@ -2061,13 +2059,13 @@ namespace Dchecker.ViewModels
                     string adrRemLabel = "@".Equals(WorkingSampInfo.Protocol)?RemovedAdrLabelStrA(ld) :  RemovedAdrLabelStrM(ld);
                     if (!eM.ContainsKey(adrRemLabel)) {
                         Dictionary<int, String> valMap = new Dictionary<int, string>();
-                        valMap.Add((int)ld.IndoorUnitAdr, ld.ConvertedValue);
+                        valMap.Add(ld.IndoorUnitAdr, ld.ConvertedValue);
                         eM.Add(adrRemLabel, valMap);
                     } else {
                         Dictionary<int, String> valMap = eM[adrRemLabel];
                         // Only the first value per label and address is kept.
                         if (!valMap.ContainsKey(ld.IndoorUnitAdr)) {
-                            valMap.Add((int)ld.IndoorUnitAdr, ld.ConvertedValue);
+                            valMap.Add(ld.IndoorUnitAdr, ld.ConvertedValue);
                         }
                     }
                 }
@@ -2085,8 +2083,7 @@ namespace Dchecker.ViewModels
                 foreach (int adr in adrValMap.Keys) {
                     int p = indoorIdList.IndexOf(adr);
                     if (0 <= p && p < values.Length - 1) {
-                        string val = adrValMap[adr];
-                        values[1 + p] = val;
+                        values[1 + p] = adrValMap[adr];
                     }
                 }
                 dr.ItemArray = values;
@@ -2102,8 +2099,7 @@ namespace Dchecker.ViewModels
                 foreach (int x in adrValMap.Keys) {
                     int p = boostIdList.IndexOf(x);
                     if (0 <= p && p < values.Length - 1) {
-                        string val = adrValMap[x];
-                        values[1 + p] = val;
+                        values[1 + p] = adrValMap[x];
                     }
                 }
                 dr.ItemArray = values;
