@@ -234,7 +234,7 @@ namespace Dchecker.ViewModels
                 // The range scales with the log interval using integer division. LogInterval 10
                 // gives 60 * 2 = 120 minutes, 5 gives 60 minutes, and a value below 5 counts as
                 // 5. A value of 0 or less leaves the default DataKeepMaxForOffline.
-                _actualDataRangeMinuteMax = 60 * (Math.Max(5, WorkingSampInfo.LogInterval) / 5);
+                _actualDataRangeMinuteMax = DataKeepMaxForOffline * (Math.Max(5, WorkingSampInfo.LogInterval) / 5);
             }
             // The widest range is set first, so the range setters' cursor clamping runs against
             // everything loaded. LoadSampDataList then narrows it.
@@ -2418,7 +2418,7 @@ namespace Dchecker.ViewModels
                 //---------
                 if(PMode.ONLINE == ProcMode) {
                     DateTime dtEnd = FileIO.GetDateTime(DataRangeEnd);
-                    DateTime limitDT = FileIO.GetDateTime(FileIO.SafeDateTimeToTimeStampString(dtEnd.AddMinutes(-60)));
+                    DateTime limitDT = FileIO.GetDateTime(FileIO.SafeDateTimeToTimeStampString(dtEnd.AddMinutes(-DataKeepMaxForOnline)));
                     for (int ix = 0; ix < aMax; ix++) {
                         // Points are in time order, so removal stops at the first point inside the
                         // window. i-- keeps the index on the element that moved down.
