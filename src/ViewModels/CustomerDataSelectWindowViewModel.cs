@@ -151,8 +151,7 @@ namespace Dchecker.ViewModels
                     // A log whose end time is earlier than its start would give a negative span,
                     // so it is clamped to zero and shown as "00.00:00:00".
                     if (totalSec < 0) totalSec = 0;
-                    TimeSpan t = new TimeSpan(0, 0, totalSec);
-                    row[Period] = t.ToString(@"dd\.hh\:mm\:ss");
+                    row[Period] = new TimeSpan(0, 0, totalSec).ToString(@"dd\.hh\:mm\:ss");
                     row[SSPerson] = samplingInfo.CustomerInfo.SSPerson;
                     row[SSName] = samplingInfo.CustomerInfo.SSName;
                     row[Protocol] = samplingInfo.Protocol;

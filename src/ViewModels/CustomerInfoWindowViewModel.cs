@@ -129,8 +129,8 @@ namespace Dchecker.ViewModels
             // Only subfolders count; loose files in the customer folder still leave it empty.
             // Directory.GetDirectories throws if the folder does not exist.
             string folder = FileIO.GetInstance().GetCustomerFolder(id);
-            var files = Directory.GetDirectories(folder);
-            if (files != null && files.Length != 0)
+            var subFolders = Directory.GetDirectories(folder);
+            if (subFolders != null && subFolders.Length != 0)
                 return false;
 
             return true;
