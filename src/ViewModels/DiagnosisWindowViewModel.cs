@@ -477,7 +477,7 @@ namespace Dchecker.ViewModels
                     }
                     if (results_x != null && results_x[key].Judge == false)
                     {
-                        bool newFlag = false;
+                        bool isNewList = false;
                         string diagTime = results_x[key].DiagTime; //is only a key, not used to search data.
                         // Online, every failing data point is filed under the first key already in
                         // NgDataList. All live failures therefore share one time key, which is set
@@ -495,7 +495,7 @@ namespace Dchecker.ViewModels
                         if (!ParentViewModel.NgDataList.ContainsKey(diagTime))
                         {
                             ngList = new List<int>();
-                            newFlag = true;
+                            isNewList = true;
                         }
                         else
                         {
@@ -505,7 +505,7 @@ namespace Dchecker.ViewModels
                         {
                             ngList.Add(results_x[key].DataIndex);
                         }
-                        if (newFlag) ParentViewModel.NgDataList.Add(diagTime, ngList);
+                        if (isNewList) ParentViewModel.NgDataList.Add(diagTime, ngList);
                     }
                 }
             }
