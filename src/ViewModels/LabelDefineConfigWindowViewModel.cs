@@ -214,7 +214,7 @@ namespace Dchecker.ViewModels
         public int UpdateDatabase()
         {
             DataTable dt = DataTableSource;
-            LabelDefineNamesDB ldtbb = new LabelDefineNamesDB();
+            LabelDefineNamesDB labelDefineNamesDB = new LabelDefineNamesDB();
             int cnt = 0;
             for (var i = 0; i < dt.Rows.Count; i++)
             {
@@ -223,7 +223,7 @@ namespace Dchecker.ViewModels
                     DataRow r = dt.Rows[i];
                     var ident = r[_Ident].ToString();
                     var dictionary = new Dictionary<string,int>();
-                    for (var j = 0; j < ldtbb.LocKeys.Length; j++)
+                    for (var j = 0; j < labelDefineNamesDB.LocKeys.Length; j++)
                     {
                         // Grid columns from index 7 (_En) onward must line up with LocKeys in the
                         // same order. Cells holding "null" are left out of the update, so those
@@ -231,10 +231,10 @@ namespace Dchecker.ViewModels
                         var w = r[7 + j].ToString();
                         if (w != ("null"))
                         {
-                            dictionary.Add(ldtbb.LocKeys[j], w == (true.ToString()) ? 1 : 0);
+                            dictionary.Add(labelDefineNamesDB.LocKeys[j], w == (true.ToString()) ? 1 : 0);
                         }
                     }
-                    ldtbb.Update(ident, dictionary);
+                    labelDefineNamesDB.Update(ident, dictionary);
                     // Accepting each row after it is written means a second save does not send it
                     // again.
                     r.AcceptChanges();
