@@ -52,7 +52,7 @@ namespace Dchecker.Views
             dataContext1.Editable = true;
             childWindow1.Owner = Window.GetWindow(this);
             childWindow1.ShowDialog();
-            if ((SamplingInfoDialogViewModel.Result)dataContext1.ProcResult == SamplingInfoDialogViewModel.Result.OK)
+            if (dataContext1.ProcResult == SamplingInfoDialogViewModel.Result.OK)
             {
                 // The data view is reopened each time it closes while DataProcModel still reports
                 // Logging, so closing it does not end an active recording; the loop runs at least
@@ -121,7 +121,7 @@ namespace Dchecker.Views
             dataContext.ProcMode = CustomerInfoDialogViewModel.Mode.ADD;
             childWindow.Owner = Window.GetWindow(this);
             childWindow.ShowDialog();
-            if ((CustomerInfoDialogViewModel.Result)dataContext.ProcResult == CustomerInfoDialogViewModel.Result.OK)
+            if (dataContext.ProcResult == CustomerInfoDialogViewModel.Result.OK)
             {
                 vm.ShowTable();
             }
@@ -143,7 +143,7 @@ namespace Dchecker.Views
             dataContext.WorkingCustId = customerId;
             childWindow.Owner = Window.GetWindow(this);
             childWindow.ShowDialog();
-            if ((CustomerInfoDialogViewModel.Result)dataContext.ProcResult == CustomerInfoDialogViewModel.Result.OK)
+            if (dataContext.ProcResult == CustomerInfoDialogViewModel.Result.OK)
             {
                 vm.ShowTable();
             }

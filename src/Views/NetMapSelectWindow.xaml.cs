@@ -38,7 +38,7 @@ namespace Dchecker.Views
             // Runs at Loaded rather than in the constructor, so customer id and mode values set on
             // the view model after construction are picked up.
             Title = Title + " (" + vm.WorkingCustId + ")";
-            if((int)vm.ProcMode == (int)ViewModels.NetMapSelectWindowViewModel.Mode.REC)
+            if(vm.ProcMode == ViewModels.NetMapSelectWindowViewModel.Mode.REC)
             {
                 (ButtonSelect.Content as TextBlock).Text = Dchecker.Properties.Resources.BtnNMapRecord;
             }
@@ -71,7 +71,7 @@ namespace Dchecker.Views
             // (DataKey). Changing the column order in the XAML or in SetupColumns changes which
             // value is used here.
             string LW_MAUTOKEY = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
-            if ((int)vm.ProcMode == (int)ViewModels.NetMapSelectWindowViewModel.Mode.REC)
+            if (vm.ProcMode == ViewModels.NetMapSelectWindowViewModel.Mode.REC)
             {
                 SamplingInfoDialog lo_samp = new SamplingInfoDialog();
                 smpVM = lo_samp.DataContext as ViewModels.SamplingInfoDialogViewModel;
@@ -81,7 +81,7 @@ namespace Dchecker.Views
                 smpVM.WorkingMapKey = LW_MAUTOKEY;
                 lo_samp.Owner = Window.GetWindow(this);
                 lo_samp.ShowDialog();
-                if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.Result.OK)
+                if (smpVM.ProcResult == ViewModels.SamplingInfoDialogViewModel.Result.OK)
                 {
                     // Closing the data view does not end a recording. While DataProcModel still
                     // reports Logging, a fresh window is opened for the same map, so the user
@@ -165,7 +165,7 @@ namespace Dchecker.Views
             smpVM.WorkingCustId = vm.WorkingCustId;
             lo_samp.Owner = Window.GetWindow(this);
             lo_samp.ShowDialog();
-            if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.Result.OK)
+            if (smpVM.ProcResult == ViewModels.SamplingInfoDialogViewModel.Result.OK)
             {
                 do
                 {
@@ -216,7 +216,7 @@ namespace Dchecker.Views
             smpVM.WorkingMapKey = LW_MAUTOKEY;
             lo_samp.Owner = Window.GetWindow(this);
             lo_samp.ShowDialog();
-            if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.Result.OK)
+            if (smpVM.ProcResult == ViewModels.SamplingInfoDialogViewModel.Result.OK)
             {
                 // The table is reloaded only on OK. A cancelled edit leaves the list untouched.
                 vm.ShowTable();
