@@ -70,7 +70,7 @@ namespace Dchecker.Views
             // The map key is read from the displayed text of the second entry in Columns
             // (DataKey). Changing the column order in the XAML or in SetupColumns changes which
             // value is used here.
-            string LW_MAUTOKEY = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
+            string mapKey = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
             if (vm.ProcMode == ViewModels.NetMapSelectWindowViewModel.Mode.REC)
             {
                 SamplingInfoDialog lo_samp = new SamplingInfoDialog();
@@ -78,7 +78,7 @@ namespace Dchecker.Views
                 smpVM.ProcMode = ViewModels.SamplingInfoDialogViewModel.Mode.REC;
                 smpVM.Editable = true;
                 smpVM.WorkingCustId = vm.WorkingCustId;
-                smpVM.WorkingMapKey = LW_MAUTOKEY;
+                smpVM.WorkingMapKey = mapKey;
                 lo_samp.Owner = Window.GetWindow(this);
                 lo_samp.ShowDialog();
                 if (smpVM.ProcResult == ViewModels.SamplingInfoDialogViewModel.Result.OK)
@@ -91,7 +91,7 @@ namespace Dchecker.Views
                         DataViewWindow lo_datView = new DataViewWindow();
                         ViewModels.DataViewWindowViewModel datVM = lo_datView.DataContext as ViewModels.DataViewWindowViewModel;
                         datVM.WorkingCustId = vm.WorkingCustId;
-                        datVM.WorkingMapKey = LW_MAUTOKEY;
+                        datVM.WorkingMapKey = mapKey;
                         datVM.ViewMode = ViewModels.DataViewWindowViewModel.VMode.MAP;
                         datVM.ProcMode = ViewModels.DataViewWindowViewModel.PMode.ONLINE;
                         lo_datView.Owner = Window.GetWindow(this);
@@ -133,7 +133,7 @@ namespace Dchecker.Views
                     DataViewWindow lo_datView = new DataViewWindow();
                     ViewModels.DataViewWindowViewModel datVM = lo_datView.DataContext as ViewModels.DataViewWindowViewModel;
                     datVM.WorkingCustId = vm.WorkingCustId;
-                    datVM.WorkingMapKey = LW_MAUTOKEY;
+                    datVM.WorkingMapKey = mapKey;
                     datVM.ViewMode = ViewModels.DataViewWindowViewModel.VMode.DATA;
                     datVM.ProcMode = ViewModels.DataViewWindowViewModel.PMode.OFFLINE;
                     lo_datView.Owner = Window.GetWindow(this);
@@ -207,13 +207,13 @@ namespace Dchecker.Views
             {
                 return;
             }
-            string LW_MAUTOKEY = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
+            string mapKey = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
             SamplingInfoDialog lo_samp = new SamplingInfoDialog();
             smpVM = lo_samp.DataContext as ViewModels.SamplingInfoDialogViewModel;
             smpVM.ProcMode = ViewModels.SamplingInfoDialogViewModel.Mode.EDIT;
             smpVM.Editable = true;
             smpVM.WorkingCustId = vm.WorkingCustId;
-            smpVM.WorkingMapKey = LW_MAUTOKEY;
+            smpVM.WorkingMapKey = mapKey;
             lo_samp.Owner = Window.GetWindow(this);
             lo_samp.ShowDialog();
             if (smpVM.ProcResult == ViewModels.SamplingInfoDialogViewModel.Result.OK)
@@ -229,7 +229,7 @@ namespace Dchecker.Views
         /// </summary>
         private void ButtonDelete_Click(object sender, RoutedEventArgs e)
         {
-            string LW_MAUTOKEY;
+            string mapKey;
 
             int li_index = DataGrid.SelectedIndex;
             if (li_index < 0)
@@ -252,12 +252,12 @@ namespace Dchecker.Views
                 DataGridRow lo_rowItem = DataGrid.ItemContainerGenerator.ContainerFromIndex(li_index) as DataGridRow;
                 if (lo_rowItem != null)
                 {
-                    LW_MAUTOKEY = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
+                    mapKey = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
                     // The removal runs inside the modal progress window. The wait cursor is
                     // cleared and the list reloaded only after that window closes.
                     Action hand = () =>
                     {
-                        vm.RemoveSampData(LW_MAUTOKEY);
+                        vm.RemoveSampData(mapKey);
                     };
                     Mouse.OverrideCursor = Cursors.Wait;
                     new ProgressBarWindow(Dchecker.Properties.Resources.LblProcessing, hand) { Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner }.ShowDialog();
