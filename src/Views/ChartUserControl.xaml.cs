@@ -338,16 +338,16 @@ namespace Dchecker.Views
                         else
                         {
                             //対象軸設定
-                            int w = -1;
+                            int labelNo = -1;
                             // The first four characters of an item name are read as a number that
                             // picks its value axis; a name shorter than four characters makes
-                            // Substring throw, and a non-numeric prefix leaves w at 0.
-                            int.TryParse(parentVM.AnalogItems[i].Substring(0, 4), out w);
+                            // Substring throw, and a non-numeric prefix leaves labelNo at 0.
+                            int.TryParse(parentVM.AnalogItems[i].Substring(0, 4), out labelNo);
 
                             LinearAxis lineAxis = null;
-                            if(parentVM.YAxis1Items.Contains(w))    lineAxis = linearAxis[0];
-                            else if(parentVM.YAxis2Items.Contains(w))    lineAxis = linearAxis[1];
-                            else if (parentVM.YAxis3Items.Contains(w))    lineAxis = linearAxis[2];
+                            if(parentVM.YAxis1Items.Contains(labelNo))    lineAxis = linearAxis[0];
+                            else if(parentVM.YAxis2Items.Contains(labelNo))    lineAxis = linearAxis[1];
+                            else if (parentVM.YAxis3Items.Contains(labelNo))    lineAxis = linearAxis[2];
 
                             // The axis is reassigned and the series refreshed only on change,
                             // since a refresh redraws every point.
@@ -571,7 +571,7 @@ namespace Dchecker.Views
             if (plotarea == null) return;   //例外発生され続けるので、復帰できない場合はここでリターンしておく
 
             var p = e.GetPosition(plotarea);
-            IComparable w = dateTimeAxis.GetValueAtPosition(new UnitValue(p.X, System.Windows.Controls.DataVisualization.Unit.Pixels));
+            IComparable clickedTime = dateTimeAxis.GetValueAtPosition(new UnitValue(p.X, System.Windows.Controls.DataVisualization.Unit.Pixels));
             var list = parentVM.SamplingDataList.Keys;
 
             //項目がないときのエラー回避
@@ -592,7 +592,7 @@ namespace Dchecker.Views
                 if (string.Compare(parentVM.DataRangeEnd, list[pos]) >= 0)
                 {
                     d = FileIO.GetDateTime(list[pos]);
-                    if (d <= (DateTime)w)
+                    if (d <= (DateTime)clickedTime)
                     {
                         break;
                     }

@@ -207,14 +207,14 @@ namespace Dchecker.Views
                 selectedFile = openFileDialog.FileName;
                 Mouse.OverrideCursor = Cursors.Wait;
                 string targetFolder = FileIO.GetInstance().DATA_FOLDER;
-                string resultMsg;
+                string topFolder;
                 // A null result is treated as a failed import and false as a version mismatch;
                 // true shows no message. Export passes the same "Dchecker3_data" string to
                 // Compress.
-                var rrr = FileIO.ZipDecompress( selectedFile, targetFolder, this, "Dchecker3_data", out resultMsg );
+                var result = FileIO.ZipDecompress( selectedFile, targetFolder, this, "Dchecker3_data", out topFolder );
                 Mouse.OverrideCursor = null;
 
-                if( !rrr.HasValue ) {
+                if( !result.HasValue ) {
                     new MessageBoxEx()
                     {
                         TextBlock = { Inlines = { Properties.Resources.DlgMsg017 } },     // 取込に失敗しました。
@@ -225,7 +225,7 @@ namespace Dchecker.Views
                         Result = MessageBoxResult.OK,
                     }.ShowDialog();
                 }
-                else if( rrr == false ) {
+                else if( result == false ) {
                     new MessageBoxEx()
                     {
                         TextBlock = { Inlines = { Properties.Resources.DlgMsg018 } },     // バージョン不整合

@@ -483,26 +483,26 @@ namespace Dchecker.Views
             if (!vm.Recording)
             {
                 MessageBoxEx messagebox = new MessageBoxEx();
-                string s1 = Dchecker.Properties.Resources.DlgMsg009;
-                s1 += "\n ";
-                s1 += Dchecker.Properties.Resources.LblSampRate + " : " + vm.LogInterval.ToString() + " " + Dchecker.Properties.Resources.LblOptSS;
+                string message = Dchecker.Properties.Resources.DlgMsg009;
+                message += "\n ";
+                message += Dchecker.Properties.Resources.LblSampRate + " : " + vm.LogInterval.ToString() + " " + Dchecker.Properties.Resources.LblOptSS;
                 // A period of 0 means recording runs until it is stopped by hand.
                 if (vm.LogPeriod == 0)
                 {
-                    s1 += "\n " + Dchecker.Properties.Resources.LblManuStop;
+                    message += "\n " + Dchecker.Properties.Resources.LblManuStop;
                 }
                 else
                 {
-                    s1 += "\n " + Dchecker.Properties.Resources.LblSampTime + " :";
+                    message += "\n " + Dchecker.Properties.Resources.LblSampTime + " :";
                     // LogPeriod is read as seconds and split into days, hours and minutes;
                     // leftover seconds are dropped. For example, 90061 gives 1 day, 1 hour and 1
                     // minute.
-                    s1 += " " + new TimeSpan(0, 0, vm.LogPeriod).Days.ToString() + " " + Dchecker.Properties.Resources.LblOptDD;
-                    s1 += " " + new TimeSpan(0, 0, vm.LogPeriod).Hours.ToString() + " " + Dchecker.Properties.Resources.LblOptHH;
-                    s1 += " " + new TimeSpan(0, 0, vm.LogPeriod).Minutes.ToString() + " " + Dchecker.Properties.Resources.LblOptMM;
+                    message += " " + new TimeSpan(0, 0, vm.LogPeriod).Days.ToString() + " " + Dchecker.Properties.Resources.LblOptDD;
+                    message += " " + new TimeSpan(0, 0, vm.LogPeriod).Hours.ToString() + " " + Dchecker.Properties.Resources.LblOptHH;
+                    message += " " + new TimeSpan(0, 0, vm.LogPeriod).Minutes.ToString() + " " + Dchecker.Properties.Resources.LblOptMM;
                 }
 
-                messagebox.TextBlock.Inlines.Add(s1);
+                messagebox.TextBlock.Inlines.Add(message);
                 messagebox.Owner        = this;
                 messagebox.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 messagebox.Button       = MessageBoxButton.OKCancel;

@@ -168,12 +168,12 @@ namespace Dchecker.Views
             var rowView = (sender as DataGrid).Items[idx] as DataRowView;
 
             // 判定列から判定値を取得
-            var isOk = (string)rowView.Row[3];
+            var judge = (string)rowView.Row[3];
 
             // 表示用の文字列に変換
             // Judge is overwritten with the display label, so a row loaded again (for example
             // after scrolling) holds the OK label instead of "True".
-            if ("True".Equals(isOk) || Properties.Resources.GridValueOK.Equals(isOk))
+            if ("True".Equals(judge) || Properties.Resources.GridValueOK.Equals(judge))
             {
                 rowView.Row[ClmJudge] = Properties.Resources.GridValueOK;
                 // オフライン処理の場合専用。結果に合わせたヘッダを表示

@@ -207,7 +207,7 @@ namespace Dchecker.Views
 			var stopDiagnosisAction = new Action(StopDiagnosis);
             // MinValue makes the first pass run at once. Each later pass waits interval seconds
             // counted from when that pass began.
-            var nextTim = DateTime.MinValue;
+            var nextTime = DateTime.MinValue;
 			var chkInterval = (int)interval;
 
 			// Both worker loops poll these two flags, and they are the only way the tasks end.
@@ -217,10 +217,10 @@ namespace Dchecker.Views
 				{
 					// (Online)
                     var now = DateTime.Now;
-                    if (now.CompareTo(nextTim) > 0)
+                    if (now.CompareTo(nextTime) > 0)
                     {
                         // 指定時間を経過した場合、
-                        nextTim = now.AddSeconds(chkInterval);
+                        nextTime = now.AddSeconds(chkInterval);
                         // ステージ1～ステージ4を順に診断する
                         vm.DiagnosisRealtimeData();
                         // 画面更新

@@ -134,17 +134,17 @@ namespace Dchecker.Views
                     colDefs[i] = new DataGridColumnDefine(dt.Columns[i].ColumnName, "Text", 0, true, true, false, 0, HorizontalAlignment.Center, "");
                 }
                 DataGridViewHelper.SetupColumns(ref this.DataGridRange, colDefs);
-                var DataGrid = this.DataGridRange;
-                DataGrid.Columns[0].Header = Properties.Resources.GridClmHeadLogTime;
+                var grid = this.DataGridRange;
+                grid.Columns[0].Header = Properties.Resources.GridClmHeadLogTime;
                 for (int i=1;i<colDefs.Length;i++)
                 {
-                    int num = int.Parse(dt.Columns[i].ColumnName);
-                    var define = this.parentVM.GetLabelDefine(num-1);
+                    int labelNo = int.Parse(dt.Columns[i].ColumnName);
+                    var define = this.parentVM.GetLabelDefine(labelNo-1);
                     // A column without a label define keeps the plain header from SetupColumns.
                     if (define == null) continue;
-                    DataGrid.Columns[i].Header = dt.Columns[i].ColumnName+":"+define.LabelStr;
+                    grid.Columns[i].Header = dt.Columns[i].ColumnName+":"+define.LabelStr;
                     colDefs[i] = new DataGridColumnDefine(dt.Columns[i].ColumnName, "Text", 100, true, true, false, 0, HorizontalAlignment.Center, "");
-                    DataGrid.Columns[i].Width = colDefs[i].Width;
+                    grid.Columns[i].Width = colDefs[i].Width;
                 }
 
             }

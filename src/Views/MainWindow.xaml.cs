@@ -315,10 +315,10 @@ namespace Dchecker.Views
                 if (dlg1.ShowDialog() == true) { path = dlg1.FileName; }
                 else { return; }
 
-                JpegBitmapEncoder png = new JpegBitmapEncoder();
-                png.Frames.Add(BitmapFrame.Create(screenshot));
+                JpegBitmapEncoder encoder = new JpegBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(screenshot));
                 using (var fs = File.Open(path, System.IO.FileMode.Create)) {
-                    png.Save(fs);
+                    encoder.Save(fs);
                 }
             }
         }

@@ -79,11 +79,11 @@ namespace Dchecker.Views
 					Mouse.OverrideCursor = Cursors.Wait;
 
 					string applicationPath = System.Windows.Forms.Application.StartupPath;
-					string zipPassword = "";
+					string topFolder = "";
 					// Extracts the chosen archive into the application startup folder; null means
 					// the operation gave no normal response and false means it failed, and each
 					// gets its own message below.
-					ret = FileIO.ZipDecompress(zipFilePath, applicationPath, this, "Dchecker3_resources", out zipPassword, true, false);
+					ret = FileIO.ZipDecompress(zipFilePath, applicationPath, this, "Dchecker3_resources", out topFolder, true, false);
 
 					Mouse.OverrideCursor = null;
 
