@@ -520,8 +520,7 @@ namespace Dchecker.Views
             else
             {
                 MessageBoxEx dg = new MessageBoxEx();
-                String s2 = Dchecker.Properties.Resources.DlgMsg010;
-                dg.TextBlock.Inlines.Add(s2);
+                dg.TextBlock.Inlines.Add(Dchecker.Properties.Resources.DlgMsg010);
                 dg.Owner   = this;
                 dg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 dg.Button  = MessageBoxButton.OKCancel;

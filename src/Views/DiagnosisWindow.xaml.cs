@@ -292,8 +292,7 @@ namespace Dchecker.Views
 				Dispatcher.Invoke(new Action(() =>
 				{
 					var uiMessageBox = new MessageBoxEx();
-					var message = Properties.Resources.DlgMsg029;
-					uiMessageBox.TextBlock.Inlines.Add(message);
+					uiMessageBox.TextBlock.Inlines.Add(Properties.Resources.DlgMsg029);
 					uiMessageBox.Owner = Window.GetWindow(this);
 					uiMessageBox.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 					uiMessageBox.Button = MessageBoxButton.OK;

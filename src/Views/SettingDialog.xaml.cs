@@ -253,7 +253,6 @@ namespace Dchecker.Views
         private void buttonConfig_Click(object sender, RoutedEventArgs e)
         {
             LabelDefineConfigWindow winLabelDefineConfigWindow = new LabelDefineConfigWindow();
-            var context = winLabelDefineConfigWindow.DataContext;
 
             winLabelDefineConfigWindow.Owner = Window.GetWindow(this);
             // The definition window opens in the same window state as this dialog, e.g. maximized
