@@ -52,7 +52,7 @@ namespace Dchecker.Views
             dataContext1.Editable = true;
             childWindow1.Owner = Window.GetWindow(this);
             childWindow1.ShowDialog();
-            if ((SamplingInfoDialogViewModel.Result)dataContext1.ProcResult == SamplingInfoDialogViewModel.Result.OK)
+            if (dataContext1.ProcResult == SamplingInfoDialogViewModel.Result.OK)
             {
                 // The data view is reopened each time it closes while DataProcModel still reports
                 // Logging, so closing it does not end an active recording; the loop runs at least
@@ -121,7 +121,7 @@ namespace Dchecker.Views
             dataContext.ProcMode = CustomerInfoDialogViewModel.Mode.ADD;
             childWindow.Owner = Window.GetWindow(this);
             childWindow.ShowDialog();
-            if ((CustomerInfoDialogViewModel.Result)dataContext.ProcResult == CustomerInfoDialogViewModel.Result.OK)
+            if (dataContext.ProcResult == CustomerInfoDialogViewModel.Result.OK)
             {
                 vm.ShowTable();
             }
@@ -143,7 +143,7 @@ namespace Dchecker.Views
             dataContext.WorkingCustId = customerId;
             childWindow.Owner = Window.GetWindow(this);
             childWindow.ShowDialog();
-            if ((CustomerInfoDialogViewModel.Result)dataContext.ProcResult == CustomerInfoDialogViewModel.Result.OK)
+            if (dataContext.ProcResult == CustomerInfoDialogViewModel.Result.OK)
             {
                 vm.ShowTable();
             }
@@ -207,14 +207,14 @@ namespace Dchecker.Views
                 selectedFile = openFileDialog.FileName;
                 Mouse.OverrideCursor = Cursors.Wait;
                 string targetFolder = FileIO.GetInstance().DATA_FOLDER;
-                string resultMsg;
+                string topFolder;
                 // A null result is treated as a failed import and false as a version mismatch;
                 // true shows no message. Export passes the same "Dchecker3_data" string to
                 // Compress.
-                var rrr = FileIO.ZipDecompress( selectedFile, targetFolder, this, "Dchecker3_data", out resultMsg );
+                var result = FileIO.ZipDecompress( selectedFile, targetFolder, this, "Dchecker3_data", out topFolder );
                 Mouse.OverrideCursor = null;
 
-                if( !rrr.HasValue ) {
+                if( !result.HasValue ) {
                     new MessageBoxEx()
                     {
                         TextBlock = { Inlines = { Properties.Resources.DlgMsg017 } },     // 取込に失敗しました。
@@ -225,7 +225,7 @@ namespace Dchecker.Views
                         Result = MessageBoxResult.OK,
                     }.ShowDialog();
                 }
-                else if( rrr == false ) {
+                else if( result == false ) {
                     new MessageBoxEx()
                     {
                         TextBlock = { Inlines = { Properties.Resources.DlgMsg018 } },     // バージョン不整合

@@ -207,7 +207,7 @@ namespace Dchecker.Views
 			var stopDiagnosisAction = new Action(StopDiagnosis);
             // MinValue makes the first pass run at once. Each later pass waits interval seconds
             // counted from when that pass began.
-            var nextTim = DateTime.MinValue;
+            var nextTime = DateTime.MinValue;
 			var chkInterval = (int)interval;
 
 			// Both worker loops poll these two flags, and they are the only way the tasks end.
@@ -217,10 +217,10 @@ namespace Dchecker.Views
 				{
 					// (Online)
                     var now = DateTime.Now;
-                    if (now.CompareTo(nextTim) > 0)
+                    if (now.CompareTo(nextTime) > 0)
                     {
                         // 指定時間を経過した場合、
-                        nextTim = now.AddSeconds(chkInterval);
+                        nextTime = now.AddSeconds(chkInterval);
                         // ステージ1～ステージ4を順に診断する
                         vm.DiagnosisRealtimeData();
                         // 画面更新
@@ -292,8 +292,7 @@ namespace Dchecker.Views
 				Dispatcher.Invoke(new Action(() =>
 				{
 					var uiMessageBox = new MessageBoxEx();
-					var message = Properties.Resources.DlgMsg029;
-					uiMessageBox.TextBlock.Inlines.Add(message);
+					uiMessageBox.TextBlock.Inlines.Add(Properties.Resources.DlgMsg029);
 					uiMessageBox.Owner = Window.GetWindow(this);
 					uiMessageBox.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 					uiMessageBox.Button = MessageBoxButton.OK;

@@ -38,7 +38,7 @@ namespace Dchecker.Views
             // Runs at Loaded rather than in the constructor, so customer id and mode values set on
             // the view model after construction are picked up.
             Title = Title + " (" + vm.WorkingCustId + ")";
-            if((int)vm.ProcMode == (int)ViewModels.NetMapSelectWindowViewModel.Mode.REC)
+            if(vm.ProcMode == ViewModels.NetMapSelectWindowViewModel.Mode.REC)
             {
                 (ButtonSelect.Content as TextBlock).Text = Dchecker.Properties.Resources.BtnNMapRecord;
             }
@@ -70,18 +70,18 @@ namespace Dchecker.Views
             // The map key is read from the displayed text of the second entry in Columns
             // (DataKey). Changing the column order in the XAML or in SetupColumns changes which
             // value is used here.
-            string LW_MAUTOKEY = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
-            if ((int)vm.ProcMode == (int)ViewModels.NetMapSelectWindowViewModel.Mode.REC)
+            string mapKey = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
+            if (vm.ProcMode == ViewModels.NetMapSelectWindowViewModel.Mode.REC)
             {
                 SamplingInfoDialog lo_samp = new SamplingInfoDialog();
                 smpVM = lo_samp.DataContext as ViewModels.SamplingInfoDialogViewModel;
                 smpVM.ProcMode = ViewModels.SamplingInfoDialogViewModel.Mode.REC;
                 smpVM.Editable = true;
                 smpVM.WorkingCustId = vm.WorkingCustId;
-                smpVM.WorkingMapKey = LW_MAUTOKEY;
+                smpVM.WorkingMapKey = mapKey;
                 lo_samp.Owner = Window.GetWindow(this);
                 lo_samp.ShowDialog();
-                if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.Result.OK)
+                if (smpVM.ProcResult == ViewModels.SamplingInfoDialogViewModel.Result.OK)
                 {
                     // Closing the data view does not end a recording. While DataProcModel still
                     // reports Logging, a fresh window is opened for the same map, so the user
@@ -91,7 +91,7 @@ namespace Dchecker.Views
                         DataViewWindow lo_datView = new DataViewWindow();
                         ViewModels.DataViewWindowViewModel datVM = lo_datView.DataContext as ViewModels.DataViewWindowViewModel;
                         datVM.WorkingCustId = vm.WorkingCustId;
-                        datVM.WorkingMapKey = LW_MAUTOKEY;
+                        datVM.WorkingMapKey = mapKey;
                         datVM.ViewMode = ViewModels.DataViewWindowViewModel.VMode.MAP;
                         datVM.ProcMode = ViewModels.DataViewWindowViewModel.PMode.ONLINE;
                         lo_datView.Owner = Window.GetWindow(this);
@@ -133,7 +133,7 @@ namespace Dchecker.Views
                     DataViewWindow lo_datView = new DataViewWindow();
                     ViewModels.DataViewWindowViewModel datVM = lo_datView.DataContext as ViewModels.DataViewWindowViewModel;
                     datVM.WorkingCustId = vm.WorkingCustId;
-                    datVM.WorkingMapKey = LW_MAUTOKEY;
+                    datVM.WorkingMapKey = mapKey;
                     datVM.ViewMode = ViewModels.DataViewWindowViewModel.VMode.DATA;
                     datVM.ProcMode = ViewModels.DataViewWindowViewModel.PMode.OFFLINE;
                     lo_datView.Owner = Window.GetWindow(this);
@@ -165,7 +165,7 @@ namespace Dchecker.Views
             smpVM.WorkingCustId = vm.WorkingCustId;
             lo_samp.Owner = Window.GetWindow(this);
             lo_samp.ShowDialog();
-            if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.Result.OK)
+            if (smpVM.ProcResult == ViewModels.SamplingInfoDialogViewModel.Result.OK)
             {
                 do
                 {
@@ -207,16 +207,16 @@ namespace Dchecker.Views
             {
                 return;
             }
-            string LW_MAUTOKEY = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
+            string mapKey = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
             SamplingInfoDialog lo_samp = new SamplingInfoDialog();
             smpVM = lo_samp.DataContext as ViewModels.SamplingInfoDialogViewModel;
             smpVM.ProcMode = ViewModels.SamplingInfoDialogViewModel.Mode.EDIT;
             smpVM.Editable = true;
             smpVM.WorkingCustId = vm.WorkingCustId;
-            smpVM.WorkingMapKey = LW_MAUTOKEY;
+            smpVM.WorkingMapKey = mapKey;
             lo_samp.Owner = Window.GetWindow(this);
             lo_samp.ShowDialog();
-            if ((int)smpVM.ProcResult == (int)ViewModels.SamplingInfoDialogViewModel.Result.OK)
+            if (smpVM.ProcResult == ViewModels.SamplingInfoDialogViewModel.Result.OK)
             {
                 // The table is reloaded only on OK. A cancelled edit leaves the list untouched.
                 vm.ShowTable();
@@ -229,7 +229,7 @@ namespace Dchecker.Views
         /// </summary>
         private void ButtonDelete_Click(object sender, RoutedEventArgs e)
         {
-            string LW_MAUTOKEY;
+            string mapKey;
 
             int li_index = DataGrid.SelectedIndex;
             if (li_index < 0)
@@ -252,12 +252,12 @@ namespace Dchecker.Views
                 DataGridRow lo_rowItem = DataGrid.ItemContainerGenerator.ContainerFromIndex(li_index) as DataGridRow;
                 if (lo_rowItem != null)
                 {
-                    LW_MAUTOKEY = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
+                    mapKey = (DataGrid.Columns[1].GetCellContent(lo_rowItem) as TextBlock).Text;
                     // The removal runs inside the modal progress window. The wait cursor is
                     // cleared and the list reloaded only after that window closes.
                     Action hand = () =>
                     {
-                        vm.RemoveSampData(LW_MAUTOKEY);
+                        vm.RemoveSampData(mapKey);
                     };
                     Mouse.OverrideCursor = Cursors.Wait;
                     new ProgressBarWindow(Dchecker.Properties.Resources.LblProcessing, hand) { Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner }.ShowDialog();
