@@ -183,17 +183,17 @@ namespace Dchecker.Views
             // Column 4 is the editable name; column 5 holds the current name it is compared with.
             if (col == 4)
             {
-                string ss = (string)e.EditingElement.GetValue(TextBox.TextProperty);
+                string editedText = (string)e.EditingElement.GetValue(TextBox.TextProperty);
                 // Characters rejected by FileIO.RemoveNgChar are stripped and the result trimmed
                 // before comparing, so a name differing only in those characters is not treated as
                 // changed.
-                string sss = Dchecker.Models.FileIO.RemoveNgChar(ss).Trim();
-                if (ss != sss)
+                string newName = Dchecker.Models.FileIO.RemoveNgChar(editedText).Trim();
+                if (editedText != newName)
                 {
-                    e.EditingElement.SetValue(TextBox.TextProperty, sss);
+                    e.EditingElement.SetValue(TextBox.TextProperty, newName);
                 }
                 string name = (string)DataGridViewHelper.GetValue(dataGrid, row, col + 1);
-                if (name != sss)
+                if (name != newName)
                 {
                     cellEditCanceled = true;
 
@@ -281,7 +281,7 @@ namespace Dchecker.Views
 
             // Row numbers are written as four-character right-aligned text such as "   1", so they
             // still sort in order as strings up to 9999.
-            int num = 1;
+            int rowNumber = 1;
             for (int i = 0; i < dataGrid.Items.Count; i++)
             {
                 DataRowView dataRowView = dataGrid.Items[i] as DataRowView;
@@ -289,8 +289,8 @@ namespace Dchecker.Views
                 // Rows without a generated container get no number and the count does not advance.
                 if (dataGridRow != null)
                 {
-                    DataGridViewHelper.SetValue(dataGrid, i, 0, num.ToString().PadLeft(4));
-                    num++;
+                    DataGridViewHelper.SetValue(dataGrid, i, 0, rowNumber.ToString().PadLeft(4));
+                    rowNumber++;
                 }
             }
             // Accepting changes keeps the renumbering from counting as an edit in the view model.
