@@ -108,7 +108,7 @@ namespace Dchecker.Views
         private List<LabelDefine> convertDataGridViewToLabelDefine(DataRowView drv, int index = -1, object obj = null, object labelId = null)
         {
             List<LabelDefine> ldefs = new List<LabelDefine>();
-            DataGrid dg = DataGrid; ;
+            DataGrid dg = DataGrid;
             int first = 0;
             int last = dg.Items.Count - 1;
 
@@ -922,12 +922,11 @@ namespace Dchecker.Views
                 for (int i = 0; i < clipLength && row + i < dg.Items.Count; i++)
                 {
                     int r = row + i;
-                    var d = dg.Items[r];
                     object index = DataGridViewHelper.GetValue(dg, r, 0);
                     // Pasting stops at the first row without an Index.
                     if (index == DBNull.Value)
                         break;
-                    LabelDefine ld = setClipboardDataToLabelDefine((string)clipElems[i]);
+                    LabelDefine ld = setClipboardDataToLabelDefine(clipElems[i]);
                     if (ld != null)
                     {
                         // The target row's Index replaces the one in the line, so the line
