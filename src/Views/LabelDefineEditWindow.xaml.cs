@@ -559,12 +559,12 @@ namespace Dchecker.Views
                     bool changed = false;
                     string data = null;
                     string ident = null;
-                    string protocol = null;
+                    string convId = null;
                     try
                     {
                         data = (string)DataGridViewHelper.GetValue(dg, row, col);
                         ident = (string)DataGridViewHelper.GetValue(dg, row, 2);
-                        protocol = (string)DataGridViewHelper.GetValue(dg, row, 5);
+                        convId = (string)DataGridViewHelper.GetValue(dg, row, 5);
                         string dataKind = (string)DataGridViewHelper.GetValue(dg, row, 10);
                     }
                     catch (Exception)
@@ -589,7 +589,7 @@ namespace Dchecker.Views
                     else if (col == 3 && cnt > 0)
                     {
                         int i_iP = 0;
-                        int.TryParse(protocol, out i_iP);
+                        int.TryParse(convId, out i_iP);
                         if (i_iP < 300 || i_iP > 307)
                         {
                             // If the row above has a different DataId, the loop ends, so later
@@ -610,7 +610,7 @@ namespace Dchecker.Views
                     else if (col == 4)
                     {
                         int i_iP = 0;
-                        int.TryParse(protocol, out i_iP);
+                        int.TryParse(convId, out i_iP);
                         int i_dcid = 0;
                         int.TryParse(data, out i_dcid);
                         bool setDialog = false;
@@ -726,11 +726,11 @@ namespace Dchecker.Views
             if (DataGrid.Columns[col].GetCellContent(dgr).GetType() != typeof(TextBox))
                 return;
 
-            string i = (string)e.EditingElement.GetValue(TextBox.TextProperty);
+            string input = (string)e.EditingElement.GetValue(TextBox.TextProperty);
             // Characters rejected by RemoveNgChar are stripped from the editor text too.
-            string o = LabelDefine.RemoveNgChar(i);
-            if (i != o)
-                e.EditingElement.SetValue(TextBox.TextProperty, o);
+            string output = LabelDefine.RemoveNgChar(input);
+            if (input != output)
+                e.EditingElement.SetValue(TextBox.TextProperty, output);
 
             // For columns 4 and 5, GetFixedBytes receives the column 5 value and the typed number.
             // If it sets setDialog, the cell gets the returned value and the view model is not
@@ -743,7 +743,7 @@ namespace Dchecker.Views
                     int i_iP = 0;
                     int.TryParse(s_iP, out i_iP);
                     int i_dcid = 0;
-                    int.TryParse(i, out i_dcid);
+                    int.TryParse(input, out i_dcid);
                     bool setDialog = false;
                     int newBytes = vm.GetFixedBytes(i_iP, i_dcid, out setDialog);
                     if (setDialog)
@@ -754,8 +754,8 @@ namespace Dchecker.Views
                     else
                     {
                         if (newBytes != -1)
-                            o = newBytes.ToString();
-                        e.EditingElement.SetValue(TextBox.TextProperty, o);
+                            output = newBytes.ToString();
+                        e.EditingElement.SetValue(TextBox.TextProperty, output);
                     }
                 }
                 catch (Exception)
@@ -763,14 +763,14 @@ namespace Dchecker.Views
                     return;
                 }
             }
-            object a = DataGridViewHelper.GetValue(dg, row, 0);
+            object indexValue = DataGridViewHelper.GetValue(dg, row, 0);
             // A row without an Index cannot be edited, so its text is blanked.
-            if (a == DBNull.Value)
+            if (indexValue == DBNull.Value)
             {
                 e.EditingElement.SetValue(TextBox.TextProperty, "");
                 return;
             }
-            string indexStr = (string)a;
+            string indexStr = (string)indexValue;
             int index = -1;
             if (int.TryParse(indexStr, out index))
             {
@@ -779,7 +779,7 @@ namespace Dchecker.Views
                 try
                 {
                     DataRowView drv = e.Row.Item as DataRowView;
-                    List<LabelDefine> ldefs = convertDataGridViewToLabelDefine(drv, col, o);
+                    List<LabelDefine> ldefs = convertDataGridViewToLabelDefine(drv, col, output);
                     // The view model is updated only when the converted row differs from its
                     // stored entry; no undo entry is pushed here.
                     if (ldefs.Count > 0 && ld.IsChanged(ldefs[0]))
