@@ -116,7 +116,7 @@ namespace Dchecker.Views
 
             string sel_protocol = ((TextBlock)this.DataGrid.Columns[2].GetCellContent(r)).Text;
             string sel_locale = ((TextBlock)this.DataGrid.Columns[3].GetCellContent(r)).Text;
-            string frull_simp = ((TextBlock)this.DataGrid.Columns[4].GetCellContent(r)).Text;
+            string full_simp = ((TextBlock)this.DataGrid.Columns[4].GetCellContent(r)).Text;
             string sel_file_name = "";
             if (this.DataGrid.Columns[5].GetCellContent(r).GetType() == typeof(TextBox))
                 sel_file_name = ((TextBox)this.DataGrid.Columns[5].GetCellContent(r)).Text;
@@ -126,8 +126,8 @@ namespace Dchecker.Views
             msg += "Language=" + sel_locale;
             // Any value starting with F is shown as Full; every other non-empty value is shown as
             // Simple.
-            if (!String.IsNullOrEmpty(frull_simp))
-                msg += frull_simp.StartsWith("F") ? "(Full)" : "(Simple)";
+            if (!String.IsNullOrEmpty(full_simp))
+                msg += full_simp.StartsWith("F") ? "(Full)" : "(Simple)";
             msg += Environment.NewLine + "File name=" + sel_file_name;
             // Result starts as No, so closing the dialog without pressing OK deletes nothing.
             var win = new MessageBoxEx() { TextBlock = { Inlines = { "Deletes the selected data. Proceed?" + Environment.NewLine + msg } }, Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner, Button = MessageBoxButton.OKCancel, Image = MessageBoxImage.Question, Result = MessageBoxResult.No };
@@ -139,7 +139,7 @@ namespace Dchecker.Views
                 {
                     string selectedPath = GetSelectedFilePath(-1);
                     // The row is matched by protocol, locale, file name and full/simple value.
-                    vm.RemoveDataTableRow(sel_protocol, sel_locale, sel_file_name, frull_simp);
+                    vm.RemoveDataTableRow(sel_protocol, sel_locale, sel_file_name, full_simp);
                 }
                 catch (Exception)
                 {
@@ -257,8 +257,8 @@ namespace Dchecker.Views
                         string file = selFiles[i];
                         string name = Path.GetFileNameWithoutExtension(file);
                         string protocol = selIds[i];
-                        string b = "";
-                        string protocolPath = FileIO.GetProtocolFromPathString(file, ref b);
+                        string locale = "";
+                        string protocolPath = FileIO.GetProtocolFromPathString(file, ref locale);
                         string targetFullOrSimp = "";
                         string repli = vm.GetSelectedReplication();
                         // Replicating into AU always targets the full variant. Other targets keep
@@ -318,14 +318,14 @@ namespace Dchecker.Views
             if (String.IsNullOrEmpty(workingName) || checkedOnly && isChecked == false)
                 return null;
 
-            LocaleIdent ident0 = FileIO.GetLocaleIdentFromLocString(workingLocale, workingFullOrSimple);
+            LocaleIdent localeIdent = FileIO.GetLocaleIdentFromLocString(workingLocale, workingFullOrSimple);
             // AUFull対策
             if (workingFullOrSimple.StartsWith("F"))
-                ident0 = LocaleIdent.AuFull;
+                localeIdent = LocaleIdent.AuFull;
             // AUSimp対策
             else if (workingFullOrSimple.StartsWith("S"))
-                ident0 = LocaleIdent.AuSimp;
-            string targetFilePath = FileIO.GetInstance().GetConvFolderForLabelEditor(ident0, workingProtocol, FileIO.GetLocStringFromLocaleIdent(ident0)) + "\\" + workingName;
+                localeIdent = LocaleIdent.AuSimp;
+            string targetFilePath = FileIO.GetInstance().GetConvFolderForLabelEditor(localeIdent, workingProtocol, FileIO.GetLocStringFromLocaleIdent(localeIdent)) + "\\" + workingName;
 
             ident = ((TextBlock)this.DataGrid.Columns[9].GetCellContent(r)).Text;
             region = ((TextBlock)this.DataGrid.Columns[3].GetCellContent(r)).Text;
@@ -414,10 +414,10 @@ namespace Dchecker.Views
                     string region = (string)DataGridViewHelper.GetValue(grid, row, 3);
                     string fullOrSimp = (string)DataGridViewHelper.GetValue(grid, row, 4);
                     LabelDefineNamesDB db = new LabelDefineNamesDB();
-                    var resut = db.SelectByProtocol(protocol, region, txt, fullOrSimp);
+                    var record = db.SelectByProtocol(protocol, region, txt, fullOrSimp);
                     // A definition with the new name already exists for the same protocol, region
                     // and full/simple value, so the old name is put back without asking.
-                    if (resut != null && resut.Rows.Count > 0)
+                    if (record != null && record.Rows.Count > 0)
                         e.EditingElement.SetValue(TextBox.TextProperty, orgName);
                     else
                     {
@@ -576,13 +576,13 @@ namespace Dchecker.Views
                 }) { Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner }.ShowDialog();
                 // GetFileList scans whole folders, so the package content depends on the files
                 // generated just above.
-                var a = GetFileList(all);
-                selectedList = a["All"];
-                selectedListAuFull = a["AuFull"];
-                selectedListAuSimp = a["AuSimp"];
-                selectedListApp = a["App"];
-                selectedListAppAuFull = a["AppAuFull"];
-                selectedListAppAuSimp = a["AppAuSimp"];
+                var fileLists = GetFileList(all);
+                selectedList = fileLists["All"];
+                selectedListAuFull = fileLists["AuFull"];
+                selectedListAuSimp = fileLists["AuSimp"];
+                selectedListApp = fileLists["App"];
+                selectedListAppAuFull = fileLists["AppAuFull"];
+                selectedListAppAuSimp = fileLists["AppAuSimp"];
 
                 Mouse.OverrideCursor = Cursors.Wait;
 
@@ -630,8 +630,8 @@ namespace Dchecker.Views
                                 // The last two folder names of the source path are kept. For
                                 // example, ...\Conv\X\Y\a.ldd becomes
                                 // ~temp\Storage\DataModule\Conv\X\Y\a.ldd.
-                                string[] sss = fullpath.Split(Path.DirectorySeparatorChar);
-                                string tempSubDir = tempDir + "\\Storage\\DataModule\\Conv\\" + sss[sss.Length - 3] + "\\" + sss[sss.Length - 2];
+                                string[] folders = fullpath.Split(Path.DirectorySeparatorChar);
+                                string tempSubDir = tempDir + "\\Storage\\DataModule\\Conv\\" + folders[folders.Length - 3] + "\\" + folders[folders.Length - 2];
                                 string name = Path.GetFileName(fullpath);
                                 if (!Directory.Exists(tempSubDir))
                                     Directory.CreateDirectory(tempSubDir);
