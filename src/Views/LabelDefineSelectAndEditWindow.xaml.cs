@@ -174,7 +174,6 @@ namespace Dchecker.Views
         private void ButtonConfig_Click(object sender, RoutedEventArgs e)
         {
             LabelDefineConfigWindow win = new LabelDefineConfigWindow();
-            LabelDefineConfigWindowViewModel vm = win.DataContext as LabelDefineConfigWindowViewModel;
             win.Owner = Window.GetWindow(this);
             win.WindowState = this.WindowState;
             win.ShowDialog();

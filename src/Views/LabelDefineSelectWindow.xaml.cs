@@ -181,7 +181,7 @@ namespace Dchecker.Views
 			}
 			else
 			{
-				convFileName = (this.DataGrid.Columns[5].GetCellContent(dataGridRow) as TextBlock).Text as string;
+				convFileName = (this.DataGrid.Columns[5].GetCellContent(dataGridRow) as TextBlock).Text;
             }
 			//	Get Info - end
 
@@ -243,11 +243,11 @@ namespace Dchecker.Views
 			string convFileName;
 			if (this.DataGrid.Columns[5].GetCellContent(dataGridRow).GetType() == typeof(TextBox))
 			{
-				convFileName = (this.DataGrid.Columns[5].GetCellContent(dataGridRow) as TextBox).Text as string;
+				convFileName = (this.DataGrid.Columns[5].GetCellContent(dataGridRow) as TextBox).Text;
 			}
 			else
 			{
-				convFileName = (this.DataGrid.Columns[5].GetCellContent(dataGridRow) as TextBlock).Text as string;
+				convFileName = (this.DataGrid.Columns[5].GetCellContent(dataGridRow) as TextBlock).Text;
 			}
 			//	Get Info - end
 
@@ -336,7 +336,6 @@ namespace Dchecker.Views
 		private void ButtonConfig_Click(object sender, RoutedEventArgs e)
 		{
 			LabelDefineConfigWindow newWindow = new LabelDefineConfigWindow();
-			Dchecker.ViewModels.LabelDefineConfigWindowViewModel newVm = newWindow.DataContext as Dchecker.ViewModels.LabelDefineConfigWindowViewModel;
 
 			newWindow.Owner = Window.GetWindow(this);
 			newWindow.WindowState = this.WindowState;
@@ -670,7 +669,7 @@ namespace Dchecker.Views
 							try
 							{
 								//	Update DB table
-								DataGridRow dataGridRow = DataGridViewHelper.GetRow(dataGrid, rowIndex) as DataGridRow;
+								DataGridRow dataGridRow = DataGridViewHelper.GetRow(dataGrid, rowIndex);
 								var record2 = dataGridRow.Item as DataRowView;
 								vm.UpdateDataTableValue(record2.Row, columnIndex, rowName);
 								this.lastSelectedName = System.IO.Path.GetFileNameWithoutExtension(convFullPath);
@@ -946,8 +945,7 @@ namespace Dchecker.Views
 			}
 
 
-			Dictionary<string, List<string>> listCollection = new Dictionary<string, List<string>>() { { "All", selectedList }, { "AuFull", selectedListAuFull }, { "AuSimp", selectedListAuSimp }, { "App", selectedListApp }, { "AppAuFull", selectedListAppAuFull }, { "AppAuSimp", selectedListAppAuSimp } };
-			return listCollection;
+			return new Dictionary<string, List<string>>() { { "All", selectedList }, { "AuFull", selectedListAuFull }, { "AuSimp", selectedListAuSimp }, { "App", selectedListApp }, { "AppAuFull", selectedListAppAuFull }, { "AppAuSimp", selectedListAppAuSimp } };
 		}
 
 		/// <summary>
