@@ -366,9 +366,9 @@ namespace Dchecker.Views
 			for (int row = 0; row < rowCount; row++)
 			{
 				string ident = "";
-				string region3 = "";
+				string region = "";
 				// true restricts this to rows whose check box is set.
-				string filePath = GetSelectedFilePath(row, ref ident, ref region3, true, false);
+				string filePath = GetSelectedFilePath(row, ref ident, ref region, true, false);
 				if (!string.IsNullOrEmpty(filePath))
 				{
 					var assumedIdent = Dchecker.Models.FileIO.GetLocaleIdentFromPathString(filePath);
@@ -376,12 +376,12 @@ namespace Dchecker.Views
 					// they trip the AU(S) check below whichever region column they show.
 					if (assumedIdent == Dchecker.Models.LocaleIdent.AuSimp)
 					{
-						region3 = Dchecker.Models.FileIO.GetRegionFromLocaleIdent(Dchecker.Models.LocaleIdent.AuSimp, false);
+						region = Dchecker.Models.FileIO.GetRegionFromLocaleIdent(Dchecker.Models.LocaleIdent.AuSimp, false);
                     }
 
 					idList.Add(ident);
 					fileList.Add(filePath);
-					if (!regionList.Contains(region3)) regionList.Add(region3);
+					if (!regionList.Contains(region)) regionList.Add(region);
 				}
 			}
 			//	AU(F) and AU(S) uses the same standard for replication. So Convert it into one reference (AU(S))
@@ -431,14 +431,14 @@ namespace Dchecker.Views
 						protocol = Dchecker.Models.FileIO.GetProtocolFromPathString(filePath, ref locale);
 						string fullOrSimp = "";
 
-						string newRegion3 = vm.GetSelectedReplication();
+						string newRegion = vm.GetSelectedReplication();
 						// Copies into AU get the Full variant; every other target region gets no
 						// variant.
-						if (newRegion3 == "AU") fullOrSimp = "F";
+						if (newRegion == "AU") fullOrSimp = "F";
 
 						// The last two flags mark the insert as a reference copy and as a
 						// replication.
-						vm.InsertNewData(protocol, newRegion3, fileName, fullOrSimp, ident, true, true);
+						vm.InsertNewData(protocol, newRegion, fileName, fullOrSimp, ident, true, true);
 					}
 				}
 				// The rows before the failing one stay replicated.
@@ -454,8 +454,8 @@ namespace Dchecker.Views
 		public string GetSelectedFilePath(int row, bool checkedOnly = false, bool lddFile = false)
 		{
 			string ident = "";
-			string region5 = "";
-			return GetSelectedFilePath(row, ref ident, ref region5, checkedOnly, lddFile);
+			string region = "";
+			return GetSelectedFilePath(row, ref ident, ref region, checkedOnly, lddFile);
 		}
 		/// <summary>
 		/// Builds the definition file path for a table row and returns ident and raw region through
@@ -473,12 +473,12 @@ namespace Dchecker.Views
 
 			// These combo box values are always overwritten from the row below.
 			string protocol = vm.GetSelectedProtocol();
-			string region3 = vm.GetSelectedLocale();
+			string locale = vm.GetSelectedLocale();
 			string convFileName = "";
 			string fullOrSimp = "";
 			var dataRow = vm.DataTableSource.Rows[row];
 			protocol = dataRow.ItemArray[2].ToString();
-			region3 = dataRow.ItemArray[3].ToString();
+			locale = dataRow.ItemArray[3].ToString();
 			convFileName = dataRow.ItemArray[5].ToString();
 			fullOrSimp = dataRow.ItemArray[4].ToString();
 			ident = dataRow.ItemArray[9].ToString();
@@ -487,14 +487,14 @@ namespace Dchecker.Views
 
 			if (string.IsNullOrEmpty(convFileName) || (checkedOnly && !vm.GetCheckBoxStatus(ident))) return null;
 
-            Dchecker.Models.LocaleIdent ident4 = Dchecker.Models.FileIO.GetLocaleIdentFromLocString(region3, fullOrSimp);
+            Dchecker.Models.LocaleIdent localeIdent = Dchecker.Models.FileIO.GetLocaleIdentFromLocString(locale, fullOrSimp);
 			// A variant beginning with F or S overrides the region-derived ident with AuFull or
 			// AuSimp; rows without a variant keep the region ident.
-			if (fullOrSimp.StartsWith("F")) ident4 = Dchecker.Models.LocaleIdent.AuFull;
-			else if (fullOrSimp.StartsWith("S")) ident4 = Dchecker.Models.LocaleIdent.AuSimp;
+			if (fullOrSimp.StartsWith("F")) localeIdent = Dchecker.Models.LocaleIdent.AuFull;
+			else if (fullOrSimp.StartsWith("S")) localeIdent = Dchecker.Models.LocaleIdent.AuSimp;
 			// For example name "abc" with lddFile false gives the conversion folder, a separator
 			// and "abc.txt".
-			return Dchecker.Models.FileIO.GetInstance().GetConvFolderForLabelEditor(ident4, protocol, Dchecker.Models.FileIO.GetLocStringFromLocaleIdent(ident4)) + System.IO.Path.DirectorySeparatorChar + convFileName + (lddFile ? ".ldd" : ".txt");
+			return Dchecker.Models.FileIO.GetInstance().GetConvFolderForLabelEditor(localeIdent, protocol, Dchecker.Models.FileIO.GetLocStringFromLocaleIdent(localeIdent)) + System.IO.Path.DirectorySeparatorChar + convFileName + (lddFile ? ".ldd" : ".txt");
 		}
 
 		/// <summary>
@@ -670,8 +670,8 @@ namespace Dchecker.Views
 							{
 								//	Update DB table
 								DataGridRow dataGridRow = DataGridViewHelper.GetRow(dataGrid, rowIndex);
-								var record2 = dataGridRow.Item as DataRowView;
-								vm.UpdateDataTableValue(record2.Row, columnIndex, rowName);
+								var rowView = dataGridRow.Item as DataRowView;
+								vm.UpdateDataTableValue(rowView.Row, columnIndex, rowName);
 								this.lastSelectedName = System.IO.Path.GetFileNameWithoutExtension(convFullPath);
 							}
 							catch (Exception) { }
@@ -729,11 +729,11 @@ namespace Dchecker.Views
 				var rowData = dataGrid.Items[i] as DataRowView;
 				var dataGridRow = DataGridViewHelper.GetRow(dataGrid, i);
 				if (dataGridRow == null) continue;
-				var rowDataValue = (string)rowData.Row["_Protocol"];
+				var rowDataProtocol = (string)rowData.Row["_Protocol"];
 				var rowDataLocale = (string)rowData.Row["_Locale"];
 				var rowDataFullOrSimp = (string)rowData.Row["_FullOrSimple"];
 				var rowDataName = (string)rowData.Row["_LabelDefineName"];
-				if (rowDataValue == protocol && rowDataLocale == locale && rowDataFullOrSimp == fullOrSimp && rowDataName == name)
+				if (rowDataProtocol == protocol && rowDataLocale == locale && rowDataFullOrSimp == fullOrSimp && rowDataName == name)
 				{
 					DataGridViewHelper.SelectCell(this.DataGrid, i, 0);
 					return;
@@ -765,11 +765,11 @@ namespace Dchecker.Views
 			{
 				string ident = "";
 				string region = "";
-				var convFilPath = GetSelectedFilePath(row, ref ident, ref region, !all, false);
-				if (!string.IsNullOrEmpty(convFilPath))
+				var convFilePath = GetSelectedFilePath(row, ref ident, ref region, !all, false);
+				if (!string.IsNullOrEmpty(convFilePath))
 				{
 					idList.Add(ident);
-					fileList.Add(convFilPath);
+					fileList.Add(convFilePath);
 				}
 			}
 
@@ -848,7 +848,7 @@ namespace Dchecker.Views
 					List<string> currentList = convList[i];
 					try
 					{
-						string rowName = "";
+						string topFolder = "";
 						foreach (string aFile in currentList)
 						{
 							var splittedFolders = aFile.Split(System.IO.Path.DirectorySeparatorChar);
@@ -859,7 +859,7 @@ namespace Dchecker.Views
 							string convFileName = System.IO.Path.GetFileName(aFile);
 							// The segment five folders above the file is passed to Compress; only
 							// the last file's value in each group is used.
-							rowName = splittedFolders[splittedFolders.Length - 6];
+							topFolder = splittedFolders[splittedFolders.Length - 6];
 
 							if (!System.IO.Directory.Exists(localeFolder)) System.IO.Directory.CreateDirectory(localeFolder);
 
@@ -871,7 +871,7 @@ namespace Dchecker.Views
 							}
 							catch (Exception) { failed.Add(targetFileList[i]); }
 						}
-						Dchecker.Models.FileIO.Compress(exPathTemp + "\\Storage", targetFileList[i], this, "Dchecker3_resources", rowName);
+						Dchecker.Models.FileIO.Compress(exPathTemp + "\\Storage", targetFileList[i], this, "Dchecker3_resources", topFolder);
 					}
 					catch (Exception) { failed.Add(targetFileList[i]); }
 					finally
@@ -905,43 +905,43 @@ namespace Dchecker.Views
 			string convFolderEn = Dchecker.Models.FileIO.GetInstance().GetConvFolderForLabelEditor(Dchecker.Models.LocaleIdent.En, null, null);
 			if (System.IO.Directory.Exists(convFolderEn))
 			{
-				string[] Ddirs = System.IO.Directory.GetFiles(convFolderEn, "*.ldd", System.IO.SearchOption.AllDirectories);
-				selectedList.AddRange(Ddirs);
+				string[] files = System.IO.Directory.GetFiles(convFolderEn, "*.ldd", System.IO.SearchOption.AllDirectories);
+				selectedList.AddRange(files);
 			}
 
 			string convFolderAuFull = Dchecker.Models.FileIO.GetInstance().GetConvFolderForLabelEditor(Dchecker.Models.LocaleIdent.AuFull, null, null);
 			if (System.IO.Directory.Exists(convFolderAuFull))
 			{
-				string[] Ddirs = System.IO.Directory.GetFiles(convFolderAuFull, "*.ldd", System.IO.SearchOption.AllDirectories);
-				selectedListAuFull.AddRange(Ddirs);
+				string[] files = System.IO.Directory.GetFiles(convFolderAuFull, "*.ldd", System.IO.SearchOption.AllDirectories);
+				selectedListAuFull.AddRange(files);
 			}
 
 			string convFolderAuSimp = Dchecker.Models.FileIO.GetInstance().GetConvFolderForLabelEditor(Dchecker.Models.LocaleIdent.AuSimp, null, null);
 			if (System.IO.Directory.Exists(convFolderAuSimp))
 			{
-				string[] Ddirs = System.IO.Directory.GetFiles(convFolderAuSimp, "*.ldd", System.IO.SearchOption.AllDirectories);
-				selectedListAuSimp.AddRange(Ddirs);
+				string[] files = System.IO.Directory.GetFiles(convFolderAuSimp, "*.ldd", System.IO.SearchOption.AllDirectories);
+				selectedListAuSimp.AddRange(files);
 			}
 
 			string convFolderEnShort = Dchecker.Models.FileIO.GetInstance().GetConvFolderForLabelEditor(Dchecker.Models.LocaleIdent.EnShort, null, null);
 			if (System.IO.Directory.Exists(convFolderEnShort))
 			{
-				string[] Ddirs = System.IO.Directory.GetFiles(convFolderEnShort, "*.txt", System.IO.SearchOption.AllDirectories);
-				selectedListApp.AddRange(Ddirs);
+				string[] files = System.IO.Directory.GetFiles(convFolderEnShort, "*.txt", System.IO.SearchOption.AllDirectories);
+				selectedListApp.AddRange(files);
 			}
 
 			string convFolderAuFullShort = Dchecker.Models.FileIO.GetInstance().GetConvFolderForLabelEditor(Dchecker.Models.LocaleIdent.AuFullShort, null, null);
 			if (System.IO.Directory.Exists(convFolderAuFullShort))
 			{
-				string[] Ddirs = System.IO.Directory.GetFiles(convFolderAuFullShort, "*.txt", System.IO.SearchOption.AllDirectories);
-				selectedListAppAuFull.AddRange(Ddirs);
+				string[] files = System.IO.Directory.GetFiles(convFolderAuFullShort, "*.txt", System.IO.SearchOption.AllDirectories);
+				selectedListAppAuFull.AddRange(files);
 			}
 
 			string convFolderAuSimpShort = Dchecker.Models.FileIO.GetInstance().GetConvFolderForLabelEditor(Dchecker.Models.LocaleIdent.AuSimpShort, null, null);
 			if (System.IO.Directory.Exists(convFolderAuSimpShort))
 			{
-				string[] Ddirs = System.IO.Directory.GetFiles(convFolderAuSimpShort, "*.txt", System.IO.SearchOption.AllDirectories);
-				selectedListAppAuSimp.AddRange(Ddirs);
+				string[] files = System.IO.Directory.GetFiles(convFolderAuSimpShort, "*.txt", System.IO.SearchOption.AllDirectories);
+				selectedListAppAuSimp.AddRange(files);
 			}
 
 
